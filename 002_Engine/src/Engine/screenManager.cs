@@ -149,7 +149,7 @@ namespace Engine
         }
 
         //Switches to a specified screen
-        public bool switchToScreen (string screenName, bool removeCurrentScreen) {
+        public bool switchToScreen (string screenName, bool removeCurrentScreen = false, bool drawTransition = true) {
             int oldScreen;
             oldScreen = currentScreen;
 
@@ -157,13 +157,15 @@ namespace Engine
             if(currentScreen > -1) {
                 // The timer is forced to 1 so the draw below takes the plain path and renders the
                 // old screen into lastScreen without a transition. It is then set just under 1 to
-                // restart the animation.
+                // restart the animation. Without drawTransition it stays at 1: no capture, no animation.
                 lastScreenTimer = 1.0f;
-                gd.SetRenderTarget(lastScreen);
-                // Uses the previous frame's GameTime, which is null if draw has never run.
-                draw(lastGameTime);
-                gd.SetRenderTarget(null);
-                lastScreenTimer = 0.01f;
+                if(drawTransition) {
+                    gd.SetRenderTarget(lastScreen);
+                    // Uses the previous frame's GameTime, which is null if draw has never run.
+                    draw(lastGameTime);
+                    gd.SetRenderTarget(null);
+                    lastScreenTimer = 0.01f;
+                }
                 // Leave fires before the target is looked up. If the name is not found, the old
                 // screen has already left but stays current.
                 screens[currentScreen].processLeave();

@@ -49,7 +49,7 @@ namespace MUAdv.screens
             if (MonsterUpAdventures.music)
             {
                 General.startPlayingSong(MonsterUpAdventures.inGameMusic);
-                General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Game.Activity));
+                General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Game.Activity));
             }
         }
 

@@ -317,8 +317,8 @@ internal class mainGameScreen : screen
     {
         // Plays are counted so that an interstitial shows at most every 5th start. When no ad is
         // ready, a new one is requested instead.
-        gameSettings.AddOrUpdateValue("timesPlayed", gameSettings.GetValueOrDefault("timesPlayed", 0, Microsoft.Xna.Framework.Game.Activity) + 1, Microsoft.Xna.Framework.Game.Activity);
-        if (gameSettings.GetValueOrDefault("timesPlayed", 0, Microsoft.Xna.Framework.Game.Activity) >= 5)
+        gameSettings.AddOrUpdateValue("timesPlayed", gameSettings.GetValueOrDefault<int>("timesPlayed", 0, Microsoft.Xna.Framework.Game.Activity) + 1, Microsoft.Xna.Framework.Game.Activity);
+        if (gameSettings.GetValueOrDefault<int>("timesPlayed", 0, Microsoft.Xna.Framework.Game.Activity) >= 5)
         {
             if (MonsterUpAdventures.adAvailable)
             {
@@ -541,9 +541,9 @@ internal class mainGameScreen : screen
         ((gamePauseUI.getControl("vibration") as UI.UIcheckBox)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gamePauseUI.getControl("vibration") as UI.UIcheckBox)).setPushEffect(0f);
 
-        ((gamePauseUI.getControl("music") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault("music", true, Microsoft.Xna.Framework.Game.Activity));
-        ((gamePauseUI.getControl("sounds") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault("sounds", true, Microsoft.Xna.Framework.Game.Activity));
-        ((gamePauseUI.getControl("vibration") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault("vibration", true, Microsoft.Xna.Framework.Game.Activity));
+        ((gamePauseUI.getControl("music") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault<bool>("music", true, Microsoft.Xna.Framework.Game.Activity));
+        ((gamePauseUI.getControl("sounds") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault<bool>("sounds", true, Microsoft.Xna.Framework.Game.Activity));
+        ((gamePauseUI.getControl("vibration") as UI.UIcheckBox)).setCheck(gameSettings.GetValueOrDefault<bool>("vibration", true, Microsoft.Xna.Framework.Game.Activity));
 
         mustSync = true;
 
@@ -581,7 +581,7 @@ internal class mainGameScreen : screen
         if ((gamePauseUI.getControl("music") as UI.UIcheckBox).isChecked())
         {
             General.startPlayingSong(MonsterUpAdventures.inGameMusic);
-            General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
+            General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
         }
         else
             General.stopPlayingSong();
@@ -644,7 +644,7 @@ internal class mainGameScreen : screen
         {
             General.stopPlayingSong();
             General.startPlayingSong(MonsterUpAdventures.inGameMusic);
-            General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
+            General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
         }
         boostParticleSystem.setPause(false);
         cloudPuffParticleSystem.setPause(false);
@@ -960,8 +960,8 @@ internal class mainGameScreen : screen
             
             // Wheel bonuses banked earlier seed this run's counts. The keys are zeroed so each
             // bonus is spent once.
-            diamondsCollected = gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusDiamonds", 0, Microsoft.Xna.Framework.Game.Activity);
-            rubinsCollected = gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusRubins", 0, Microsoft.Xna.Framework.Game.Activity);
+            diamondsCollected = gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusDiamonds", 0, Microsoft.Xna.Framework.Game.Activity);
+            rubinsCollected = gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusRubins", 0, Microsoft.Xna.Framework.Game.Activity);
 
             gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusDiamonds", 0, Microsoft.Xna.Framework.Game.Activity);
             gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + levelID.ToString() + "BonusRubins", 0, Microsoft.Xna.Framework.Game.Activity);
@@ -1937,8 +1937,8 @@ internal class mainGameScreen : screen
             var gesture = TouchPanel.ReadGesture();
             var gestureType = gesture.GestureType;
             switch (gestureType) {
-                case GestureType.Hold:
-                    // Only a Hold with horizontal movement spins the wheel; its Delta.X sets the
+                case GestureType.Flick:
+                    // Only a Flick with horizontal movement spins the wheel; its Delta.X sets the
                     // speed.
                     if (gesture.Delta.X != 0) {
                         wheel_rotate_speed = gesture.Delta.X;
@@ -1957,7 +1957,7 @@ internal class mainGameScreen : screen
                                 wheel_rotate_speed = -1000 - (float)rnd.NextDouble() * 1000;
                         }
                         // Switching gestures to Tap blocks a second spin until the current one
-                        // ends and re-arms Hold.
+                        // ends and re-arms Flick.
                         TouchPanel.EnabledGestures = GestureType.Tap;
                     }
                     break;
@@ -2304,8 +2304,8 @@ internal class mainGameScreen : screen
                 // A wheel is shown only for single-player, non-boss runs with at least one token.
                 // Otherwise the score sheet comes straight up.
                 wheel_is_done = (tokensCollected <= 0);
-                // Hold is needed for the wheel spin gesture read in manageTouch.
-                TouchPanel.EnabledGestures = GestureType.Hold;
+                // Flick is needed for the wheel spin gesture read in manageTouch.
+                TouchPanel.EnabledGestures = GestureType.Flick;
             } else {
                 wheel_is_done = true;
             }
@@ -2316,10 +2316,10 @@ internal class mainGameScreen : screen
             General.stopPlayingSong();
             if (finalOutcome == gameOutcome.passed) {
                 MonsterUpAdventures.musicEnding1.Play();
-                General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
+                General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
             } else {
                 MonsterUpAdventures.musicEnding2.Play();
-                General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
+                General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
             }
         }
     }
@@ -2329,8 +2329,8 @@ internal class mainGameScreen : screen
     /// </summary>
     private void die(bool goToShop) {
         removeParticleSystems();
-        gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", 0, Microsoft.Xna.Framework.Game.Activity) + diamondsCollected, Microsoft.Xna.Framework.Game.Activity);
-        gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", 0, Microsoft.Xna.Framework.Game.Activity) + rubinsCollected, Microsoft.Xna.Framework.Game.Activity);
+        gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", 0, Microsoft.Xna.Framework.Game.Activity) + diamondsCollected, Microsoft.Xna.Framework.Game.Activity);
+        gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", 0, Microsoft.Xna.Framework.Game.Activity) + rubinsCollected, Microsoft.Xna.Framework.Game.Activity);
         gameSettings.saveSettings();
         currentManager.setScreenEffect(screenManager.transition.fade);
         if (!multiplayer) {
@@ -2353,7 +2353,7 @@ internal class mainGameScreen : screen
             }
             if (MonsterUpAdventures.music) {
                 General.startPlayingSong(MonsterUpAdventures.menuMusic);
-                General.setVolume(gameSettings.GetValueOrDefault("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
+                General.setVolume(gameSettings.GetValueOrDefault<float>("volume", 0.5f, Microsoft.Xna.Framework.Game.Activity));
             }
             // The screen is removed only after the map has been set up.
             currentManager.removeScreen(screenName);
@@ -2584,7 +2584,7 @@ internal class mainGameScreen : screen
                         {
                             // The stored unlock count only grows. Replaying an earlier level never
                             // lowers it, and a missing key defaults to the current level.
-                            int highestLevel = gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame + "LevelsUnlocked", level, Microsoft.Xna.Framework.Game.Activity);
+                            int highestLevel = gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame + "LevelsUnlocked", level, Microsoft.Xna.Framework.Game.Activity);
                             if (highestLevel < level + 1)
                             {
                                 gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "LevelsUnlocked", level + 1, Microsoft.Xna.Framework.Game.Activity);
@@ -2692,7 +2692,7 @@ internal class mainGameScreen : screen
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
                             string sd128 = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
-                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 5, Microsoft.Xna.Framework.Game.Activity);
+                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault<int>(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 5, Microsoft.Xna.Framework.Game.Activity);
                         } else if (degreeRotation >= ((MathHelper.Pi / 4 * 5)) && degreeRotation < ((MathHelper.Pi / 4 * 6))) {
                             diamondsCollected += 25;
                             loseDiamondsParticleSystem.setParticlesNumberLimits(25);
@@ -2707,12 +2707,12 @@ internal class mainGameScreen : screen
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
                             string sd128 = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
-                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 10, Microsoft.Xna.Framework.Game.Activity);
+                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault<int>(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 10, Microsoft.Xna.Framework.Game.Activity);
                         }
-                        // While tokens remain, re-arm the Hold gesture and hold outcomeTimer at
+                        // While tokens remain, re-arm the Flick gesture and hold outcomeTimer at
                         // 50, the only value at which the wheel spins.
                         if (tokensCollected > 0) {
-                            TouchPanel.EnabledGestures = GestureType.Hold;
+                            TouchPanel.EnabledGestures = GestureType.Flick;
                             outcomeTimer = 50;
                         }
                     }

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Engine;
 using MUAdv.screens;
 using UserInterface;
+using static UserInterface.UI;
 using Microsoft.Xna.Framework.Input;
 
 namespace MUAdv.screens {

@@ -7,7 +7,7 @@ using Android.Views;
 using Android.Widget;
 using UserInterface;
 using Engine;
-using UserInterface.UI;
+using static UserInterface.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

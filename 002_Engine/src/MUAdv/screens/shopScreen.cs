@@ -66,13 +66,13 @@ namespace MUAdv.screens
         {
             monsterLocked.Clear();
             monsterLocked.Add(false);
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked2", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked3", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked4", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked5", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked6", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked7", true, Game.Activity));
-            monsterLocked.Add(gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked8", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked2", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked3", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked4", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked5", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked6", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked7", true, Game.Activity));
+            monsterLocked.Add(gameSettings.GetValueOrDefault<bool>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "monsterLocked8", true, Game.Activity));
             (shopUI.getControl("selectMonster") as UICarousel).selectCard(0, true);
         }
         public override void load()
@@ -338,7 +338,7 @@ namespace MUAdv.screens
             {
                 case "1":
                     (currentManager.getScreen("mapScreen") as mapScreen).unlockLevels(int.Parse(argument));
-                    if (gameSettings.GetValueOrDefault("game" + MonsterUpAdventures.currentSavedGame.ToString() + "LevelsUnlocked", 1, Game.Activity) < int.Parse(argument))
+                    if (gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame.ToString() + "LevelsUnlocked", 1, Game.Activity) < int.Parse(argument))
                     {
                         gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame.ToString() + "LevelsUnlocked", int.Parse(argument), Game.Activity);
                         AlertCenter.Default.PostMessage("Monster Shop", argument + " levels unlocked.", Resource.Drawable.iconsmall, null);

@@ -1,0 +1,10 @@
+namespace MUAdv
+{
+    public enum jewelType
+    {
+        token,
+        diamond,
+        rubin,
+        bomb
+    }
+}
