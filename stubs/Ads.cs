@@ -5,11 +5,6 @@ using Android.Views;
 
 namespace Android.Gms.Ads
 {
-    public class AdSize
-    {
-        public static AdSize SmartBanner = new AdSize();
-    }
-
     public class AdRequest
     {
         public const string DeviceIdEmulator = "B3EEABB8EE11C2BE770B684D95219ECB";
@@ -34,9 +29,6 @@ namespace Android.Gms.Ads
         {
         }
 
-        public string AdUnitId { get; set; }
-        public AdSize AdSize { get; set; }
-
         public void LoadAd(AdRequest request)
         {
         }
@@ -47,8 +39,6 @@ namespace Android.Gms.Ads
         public InterstitialAd(Context context)
         {
         }
-
-        public string AdUnitId { get; set; }
 
         public bool IsLoaded
         {

@@ -31,11 +31,6 @@ namespace Android.App
         {
             return new SharedPreferences(GetType().Name);
         }
-
-        public IWindowManager WindowManager
-        {
-            get { return WindowManagerService.Instance; }
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -165,12 +160,9 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraTitle = "android.intent.extra.TITLE";
 
         Dictionary<string, object> extras = new Dictionary<string, object>();
 
@@ -205,14 +197,6 @@ namespace Android.Content
         {
             Type = type;
             return this;
-        }
-
-        public static Intent CreateChooser(Intent target, string title)
-        {
-            Intent chooser = new Intent(ActionChooser);
-            chooser.extras[ExtraIntent] = target;
-            chooser.extras[ExtraTitle] = title;
-            return chooser;
         }
 
         public override string ToString()

@@ -55,6 +55,7 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         ViewStates visibility = ViewStates.Visible;
+        IOnTouchListener touchListener;
         internal bool inWindow;
 
         public interface IOnTouchListener
@@ -81,6 +82,13 @@ namespace Android.Views
 
         public void SetOnTouchListener(IOnTouchListener l)
         {
+            touchListener = l;
+        }
+
+        // A finger on the view: its touch listener gets the event.
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            return touchListener != null && touchListener.OnTouch(this, e);
         }
 
         public void SetBackgroundDrawable(Drawable d)

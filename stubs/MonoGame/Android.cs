@@ -57,11 +57,6 @@ namespace Microsoft.Devices.Sensors
     {
         System.Threading.Timer timer;
 
-        public static bool IsSupported
-        {
-            get { return true; }
-        }
-
         public event EventHandler<SensorReadingEventArgs<AccelerometerReading>> CurrentValueChanged;
 
         public TimeSpan TimeBetweenUpdates { get; set; }
