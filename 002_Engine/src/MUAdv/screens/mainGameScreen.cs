@@ -655,6 +655,7 @@ internal class mainGameScreen : screen
         bombFuseParticleSystem.setPause(false);
         snowStepParticleSystem.setPause(false);
         loseDiamondsParticleSystem.setPause(false);
+        currentManager.removeScreen("restartScreen"); // the previous restart's screen, done
         screen newscreen = new restartScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
         currentManager.addScreen(newscreen);
         ((restartScreen)currentManager.getScreen("restartScreen")).setLevel(currentLevelID);

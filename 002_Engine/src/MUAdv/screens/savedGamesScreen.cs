@@ -299,7 +299,7 @@ namespace MUAdv.screens
 
                 screen ms = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
                 this.currentManager.addScreen(ms);
-                this.currentManager.switchToScreen("mapScreen", drawTransition: true);
+                this.currentManager.switchToScreen("mapScreen", true, drawTransition: true);
                 (this.currentManager.getScreen("mapScreen") as mapScreen).unlockLevels(gameSettings.GetValueOrDefault<int>("game" + selectedGame + "LevelsUnlocked", 1, Game.Activity));
 
                 (this.currentManager.getScreen("mapScreen") as mapScreen).setHeroId(gameSettings.GetValueOrDefault<int>("game" + selectedGame + "monster", 1, Game.Activity));
@@ -314,7 +314,7 @@ namespace MUAdv.screens
                 screen se = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
                 this.currentManager.addScreen(se);
                 (this.currentManager.getScreen("mapScreen") as mapScreen).setHeroId(1);
-                this.currentManager.switchToScreen("mapScreen", drawTransition: true);
+                this.currentManager.switchToScreen("mapScreen", true, drawTransition: true);
             }
         }
 
@@ -349,7 +349,7 @@ namespace MUAdv.screens
             this.currentManager.setScreenEffect(screenManager.transition.moveRight);
             screen ms = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
             this.currentManager.addScreen(ms);
-            this.currentManager.switchToScreen("mainMenu", drawTransition: true);
+            this.currentManager.switchToScreen("mainMenu", true, drawTransition: true);
         }
 
         public override void draw(GameTime gameTime)
