@@ -25,7 +25,6 @@ namespace Engine
 
         static GridVertexPositionColorTexture grid;
         static BasicEffect gridEffect;
-        const float effectRadius = 120f;
 
         /// <summary>
         /// The font scale is size / 4, so size 4 draws at native size. The text is centred on the
@@ -103,8 +102,8 @@ namespace Engine
         }
 
         /// <summary>
-        /// Pulls the picture toward the point within effectRadius, the most at the point itself, so
-        /// it swells there; strength is in layout pixels.
+        /// Swells the picture within strength layout pixels of the point, like a lens, up to twice
+        /// its size at the point itself.
         /// </summary>
         public static void applyEffect(Vector2 position, float strength)
         {
@@ -112,9 +111,9 @@ namespace Engine
             {
                 Vector2 offset = new Vector2(grid.Vertices[i].Position.X, grid.Vertices[i].Position.Y) - position;
                 float distance = offset.Length();
-                if (distance > 0 && distance < effectRadius)
+                if (distance < strength)
                 {
-                    offset *= strength * (1f - distance / effectRadius) / distance;
+                    offset *= 0.5f * (1f - distance / strength);
                     grid.SetUV0(i, grid.GetUV0(i) - offset / new Vector2(grid.Width * grid.CellSize.X, grid.Height * grid.CellSize.Y));
                 }
             }
