@@ -197,7 +197,7 @@ public class G
     {
         On(() =>
         {
-            File.Delete(Path.Combine(prefs, "MonsterUpAdventuresActivity.prefs"));
+            File.Delete(Path.Combine(prefs, nameof(MonsterUpAdventuresActivity) + ".prefs"));
             lock (Console2.Sync)
                 Console2.Out.GetStringBuilder().Clear();
             foreach (ParticleSystem p in game.Components.OfType<ParticleSystem>().ToList())

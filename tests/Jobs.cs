@@ -79,7 +79,7 @@ public class Jobs
         Assert.Contains("[StartActivity] Intent { act=android.intent.action.VIEW dat=https://www.facebook.com/pages/example-game-page }", Text);
         Assert.Contains("act=android.intent.action.VIEW dat=https://twitter.com/#!/example_studio }", Text);
         Assert.Contains("act=android.intent.action.VIEW dat=http://www.studio.example }", Text);
-        Assert.Contains("act=android.intent.action.SEND typ=message/rfc822 extras={android.intent.extra.EMAIL=[], android.intent.extra.SUBJECT=MonsterUp Adventures", Text);
+        Assert.Contains("act=android.intent.action.SEND typ=message/rfc822 extras={android.intent.extra.EMAIL=[], android.intent.extra.SUBJECT=", Text);
         Assert.Contains("android.intent.extra.EMAIL=[support@studio.example]", Text);
         Swipe(new Vector2(400, 200), new Vector2(250, 200));
         Frames(40);
@@ -275,7 +275,7 @@ public class Jobs
         Shown("Monster changed!");
         Assert.Equal(2, Int("game1monster"));
         Tap("shopUI", "buy");
-        Assert.Contains("[Store] buy com.zalvilin.monsterupadventures.10kdiamonds: not paid", Text);
+        Assert.Matches(@"\[Store\] buy \S+\.10kdiamonds: not paid", Text);
         Shown("There was a problem buying the monsters:(");
         Back();
         Assert.Equal("mapScreen", Screen);

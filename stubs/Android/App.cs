@@ -36,7 +36,6 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
-        public string Label { get; set; }
         public bool MainLauncher { get; set; }
         public string Icon { get; set; }
         public string Theme { get; set; }

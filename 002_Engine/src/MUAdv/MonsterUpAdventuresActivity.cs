@@ -11,7 +11,7 @@ namespace MUAdv
     /// <summary>
     /// The main-launcher activity: sets up the banner alerts and the ad banner, then runs the game.
     /// </summary>
-    [Activity(Label = "MonsterUp Adventures", MainLauncher = true, Icon = "@drawable/icon", AlwaysRetainTaskState = true, LaunchMode = LaunchMode.SingleInstance, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden)]
+    [Activity(MainLauncher = true, Icon = "@drawable/icon", AlwaysRetainTaskState = true, LaunchMode = LaunchMode.SingleInstance, ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.Keyboard | ConfigChanges.KeyboardHidden)]
     public class MonsterUpAdventuresActivity : AndroidGameActivity
     {
         public static AdView adView;
