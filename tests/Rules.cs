@@ -204,7 +204,8 @@ public class Rules
         foreach (var (kind, jump, stays) in new[] { (platformType.normal, -25f, true), (platformType.highJump, -37.5f, true),
             (platformType.higherJump, -50f, true), (platformType.breakable, 1f, false), (platformType.useonce, -25f, false), (platformType.deadly, -25f, true) })
         {
-            platform made = On(() =>
+            // One update of the screens, as one frame runs it: a slow frame lets the game loop run several.
+            var (velocity, stayed) = On(() =>
             {
                 Texture2D texture = (Texture2D)F(level, "normalPlatform");
                 platform p = new platform(kind, new Vector2(240, 640), ref texture);
@@ -212,11 +213,11 @@ public class Rules
                 S(level, "heroPosition", new Vector2(240, 600));
                 S(level, "heroVelocity", new Vector2(0, 1));
                 ((Sprite)F(level, "heroSprite")).setPosition(new Vector2(240, 600));
-                return p;
+                game.manager.update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
+                return (((Vector2)F(level, "heroVelocity")).Y, level.platforms.Remove(p));
             });
-            Frames(1);
-            Assert.InRange(On(() => ((Vector2)F(level, "heroVelocity")).Y), jump - 0.1f, jump + 1.5f);
-            Assert.Equal(stays, On(() => level.platforms.Remove(made)));
+            Assert.InRange(velocity, jump - 0.1f, jump + 1.5f);
+            Assert.Equal(stays, stayed);
         }
         Assert.True(Get<bool>(level, "dead"));
     }
