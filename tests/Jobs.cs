@@ -254,6 +254,7 @@ public class Jobs
             Assert.NotSame(level, level = Current);
             Assert.Equal((3, 2, "level 3"), On(() => ((int)F(level, "level"), (int)F(level, "heroID"), ((mainGameScreen)level).levelName)));
             Assert.True(Get<int>(level, "countDownTimer") > 200);
+            Assert.Equal(9, On(() => game.Components.OfType<ParticleSystem>().Count()));
         }
     }
 

@@ -6,6 +6,7 @@ using Engine;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
 using MUAdv;
 using MUAdv.screens;
 using UserInterface;
@@ -34,6 +35,21 @@ public class Rules
         }
 
         public override void init() => inits++;
+    }
+
+    class Painter : screen
+    {
+        readonly Color color;
+
+        public Painter(string name, Color color)
+        {
+            screenName = name;
+            this.color = color;
+        }
+
+        public override void load() => loaded = true;
+
+        public override void draw(GameTime gameTime) => currentManager.getGraphicsDevice().Clear(color);
     }
 
     static int Selected(mapScreen map) => On(() => ((levelIcon)F(map, "currentLevelIcon")).getID());
@@ -65,6 +81,28 @@ public class Rules
             Assert.Same(c, manager.getCurrentScreen());
             Assert.False(manager.switchToScreen("nowhere"));
             Assert.Equal(((screen)c, 1), (manager.getCurrentScreen(), c.leaves));
+        });
+    }
+
+    [Fact]
+    public void Fade_and_no_transition_show_the_new_screen()
+    {
+        On(() =>
+        {
+            ContentManager content = MonsterUpAdventures.cm;
+            screenManager manager = new screenManager(game.GraphicsDevice, 480, 800, MonsterUpAdventures.spriteBatch, game, ref content);
+            manager.addScreen(new Painter("old", Color.Blue));
+            manager.addScreen(new Painter("new", Color.Red));
+            Color[] pixel = new Color[1];
+            foreach (screenManager.transition effect in new[] { screenManager.transition.fade, screenManager.transition.none })
+            {
+                manager.switchToScreen("old", false, false);
+                manager.setScreenEffect(effect);
+                manager.switchToScreen("new");
+                manager.draw(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(350)));
+                game.GraphicsDevice.GetBackBufferData(new Rectangle(240, 400, 1, 1), pixel, 0, 1);
+                Assert.True(pixel[0].R > 100, effect + ": " + pixel[0]);
+            }
         });
     }
 
@@ -166,6 +204,14 @@ public class Rules
         Assert.Equal("mapScreen", Screen);
         Assert.Equal((10, 1), (Int("game1totalDiamonds"), Int("game1totalRubins")));
 
+        // Back while the sheet counts skips to its end, which still settles the result.
+        level = Level(1, 1, ("game1LevelsUnlocked", 1), ("game1Level1BonusDiamonds", 10), ("game1Level1BonusRubins", 1));
+        Climb(level);
+        Until(() => (bool)F(level, "wheel_is_done") && (int)F(level, "outcomeTimer") > 60);
+        Back();
+        Until(() => (int)F(level, "outcomeTimer") == 501);
+        Assert.Equal(2, Int("game1LevelsUnlocked"));
+
         foreach (var (stage, unlocked, bonus) in new[] { (2, 2, 0), (1, 5, 1) })
         {
             level = Level(stage, 1, ("game1LevelsUnlocked", unlocked), ("game1Level" + stage + "BonusDiamonds", 50), ("game1Level" + stage + "BonusRubins", bonus));
@@ -174,6 +220,41 @@ public class Rules
             Assert.Equal("passed", On(() => F(level, "finalOutcome").ToString()));
             Assert.Equal(unlocked, Int("game1LevelsUnlocked"));
         }
+    }
+
+    [Fact]
+    public void With_the_store_off_the_result_sheet_and_the_shop_load_and_a_low_memory_field_draws_to_the_screen()
+    {
+        On(() => General._isStoreEnabled = false);
+        try
+        {
+            mainGameScreen level = Level(1);
+            Assert.Null(On(() => ((UI)F(level, "gameOverUI")).getControl("buy")));
+            Assert.Null(On(() =>
+            {
+                screen shop = new shopScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
+                game.manager.addScreen(shop);
+                game.manager.switchToScreen("shop");
+                shop.update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+                game.manager.switchToScreen("gameScreen");
+                return ((UI)F(shop, "shopUI")).getControl("buy");
+            }));
+        }
+        finally
+        {
+            On(() => General._isStoreEnabled = true);
+        }
+
+        mainGameScreen field = Level(1, 6);
+        Assert.Equal(0, On(() =>
+        {
+            MonsterUpAdventures.lowMemoryDevice = true;
+            S(field, "fieldActive", true);
+            S(game.manager, "lastScreenTimer", 1f);
+            game.manager.draw(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
+            MonsterUpAdventures.lowMemoryDevice = false;
+            return game.GraphicsDevice.GetRenderTargets().Length;
+        }));
     }
 
     [Fact]
@@ -279,6 +360,96 @@ public class Rules
         Assert.Equal((Vector2.Zero, new Vector2(10, 10)), (box.topLeft, box.bottomRight));
         Assert.True(geometry.segmentIntersects(Vector2.Zero, new Vector2(10, 0), new Vector2(5, 0), new Vector2(15, 0)));
         Assert.False(geometry.segmentIntersects(Vector2.Zero, new Vector2(1, 0), new Vector2(5, 0), new Vector2(15, 0)));
+    }
+
+    [Fact]
+    public void A_sprite_draws_one_frame_of_its_sheet_through_the_camera_and_bounds_by_its_edges()
+    {
+        On(() =>
+        {
+            GraphicsDevice device = game.GraphicsDevice;
+            Texture2D sheet = new Texture2D(device, 4, 2);
+            sheet.SetData(new[] { Color.Red, Color.Red, Color.Blue, Color.Blue, Color.Red, Color.Red, Color.Blue, Color.Blue });
+            Sprite sprite = new Sprite(sheet, new Vector2(10, 10), 2, 1f);
+            Assert.Equal((9, 9, 11, 11), (sprite.Bounds.Left, sprite.Bounds.Top, sprite.Bounds.Right, sprite.Bounds.Bottom));
+            RenderTarget2D target = new RenderTarget2D(device, 16, 16);
+            SpriteBatch batch = new SpriteBatch(device);
+            Color[] pixels = new Color[256];
+            foreach (Action<SpriteBatch> draw in new Action<SpriteBatch>[] { b => sprite.draw(ref b, new camera()), b => sprite.draw(ref b, new camera(), 1f) })
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                batch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp);
+                draw(batch);
+                batch.End();
+                device.SetRenderTarget(null);
+                target.GetData(pixels);
+                Assert.Equal((4, 0), (pixels.Count(p => p == Color.Red), pixels.Count(p => p == Color.Blue)));
+            }
+            target.Dispose();
+        });
+    }
+
+    [Fact]
+    public void A_control_takes_a_later_offset_clicks_with_no_click_handler_and_banners_each_wait()
+    {
+        On(() =>
+        {
+            Texture2D texture = new Texture2D(game.GraphicsDevice, 20, 20);
+            UI ui = new UI();
+            ui.setMatrix(Matrix.Identity);
+            UI.control control = new UI.control(new Vector2(100, 100), texture, Color.White, 1f, 1f);
+            control.Pressed += (s, e) => { };
+            control.Released += (s, e) => { };
+            ui.addControl("control", control);
+            ui.update(new Vector2(100, 0));
+            Vector2 at = new Vector2(UI.UIViewport.X + 210, UI.UIViewport.Y + 110);
+            ui.update(new TouchCollection(new[] { new TouchLocation(7, TouchLocationState.Pressed, at) }));
+            Assert.Equal(7, control.getTouchId());
+            ui.update(new TouchCollection(new[] { new TouchLocation(7, TouchLocationState.Released, at) }));
+            Assert.Equal(0, control.getTouchId());
+
+            SpriteBatch batch = MonsterUpAdventures.spriteBatch;
+            UI.UIinfo info = new UI.UIinfo(texture, Color.White, 1f, 1f, string.Empty, 2, 5, 480, MonsterUpAdventures.spriteFont, true, ref batch);
+            int shown(string text)
+            {
+                info.start(text);
+                int updates = 0;
+                do
+                    info.update();
+                while (!info.done && ++updates < 1000);
+                return updates;
+            }
+            Assert.Equal(shown("one"), shown("two"));
+        });
+    }
+
+    [Fact]
+    public void A_carousel_places_cards_around_its_selection_and_scroll_boxes_hold_short_or_empty_text()
+    {
+        On(() =>
+        {
+            Texture2D texture = new Texture2D(game.GraphicsDevice, 100, 200);
+            SpriteBatch batch = new SpriteBatch(game.GraphicsDevice);
+            UI.UICarousel carousel = new UI.UICarousel(new Vector2(200, 100), texture, Color.White, 1f, 1f, 50f);
+            for (int i = 0; i < 3; i++)
+                carousel.addCard(new UI.carouselCard(texture));
+            carousel.selectCard(2, false);
+            carousel.init();
+            Assert.Equal(new[] { 100f, 150f, 200f }, Enumerable.Range(0, 3).Select(i => carousel.getCard(i).getPosition().X));
+            carousel.clearCards();
+            batch.Begin();
+            carousel.drawControl(batch);
+
+            UI.UIscrollBox box = new UI.UIscrollBox(Vector2.Zero, texture, Color.White, 1f, 1f, new[] { "line" }, MonsterUpAdventures.spriteFont);
+            box.setText(new[] { "one", "two" });
+            for (int i = 0; i < 20; i++)
+                box.update();
+            Assert.Equal(0f, (float)F(box, "scrollPosition"));
+            box.setText(new string[0]);
+            box.drawControl(batch);
+            batch.End();
+        });
     }
 
     [Fact]

@@ -157,8 +157,8 @@ namespace Xamarin.Controls
 			Timer timer = new Timer ();
 			// The timer fires on a background thread, so CloseTask only posts to the handler;
 			// Dismiss then runs on the thread that called Init, where touching views is allowed. A
-			// new Timer is created per message and never cancelled.
-			timer.Schedule(new CloseTask(this), (long)TimeToClose.TotalMilliseconds);
+			// new Timer is created per message; CloseTask cancels it, which ends its thread.
+			timer.Schedule(new CloseTask(this, timer), (long)TimeToClose.TotalMilliseconds);
 
 		}
 
@@ -269,16 +269,19 @@ namespace Xamarin.Controls
 	class CloseTask : TimerTask
 	{
 		AlertCenter alertCenter;
+		Timer timer;
 
-		public CloseTask(AlertCenter alertCenter)
+		public CloseTask(AlertCenter alertCenter, Timer timer)
 		{
 			this.alertCenter = alertCenter;
+			this.timer = timer;
 		}
 		
 		// Code to execute when thread runs.
 		public override void Run() 
 		{
 			alertCenter.handler.SendMessage(new Message());
+			timer.Cancel();
 		}
 	}
 

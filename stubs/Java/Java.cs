@@ -24,9 +24,17 @@ namespace Java.Util
 
     public class Timer : Java.Lang.Object
     {
+        bool cancelled;
+
         public void Schedule(TimerTask task, long delay)
         {
-            Task.Delay(TimeSpan.FromMilliseconds(delay)).ContinueWith(t => task.Run());
+            Task.Delay(TimeSpan.FromMilliseconds(delay)).ContinueWith(t => { if (!cancelled) task.Run(); });
+        }
+
+        // Ends the timer: tasks it has not run yet never run.
+        public void Cancel()
+        {
+            cancelled = true;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Engine
     /// </summary>
     public static class General
     {
-        // The shop and the result screen draw their Buy buttons unguarded, so the store is on.
+        // The store is on: the shop and the result screen show their Buy buttons.
         public static bool _isStoreEnabled = true;
 
         // News line of the menus; nothing serves news here, so it stays empty.

@@ -38,9 +38,9 @@ namespace Engine
 			sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, MUAdv.MonsterUpAdventures.globalTransformation);
 			device.Clear (Color.Black * 0.5f);
 			if (keyBackground != null) {
-				sb.Draw (keyBackground, Vector2.Zero, color * alpha);
+				sb.Draw (keyBackground, Vector2.Zero, color);
 			}
-			sb.DrawString(keyFont, content, new Vector2(keyArea.Width/2.0f-keyFont.MeasureString(content).X/2.0f,keyArea.Height/2.0f-keyFont.MeasureString(content).Y/2.0f), color * alpha);
+			sb.DrawString(keyFont, content, new Vector2(keyArea.Width/2.0f-keyFont.MeasureString(content).X/2.0f,keyArea.Height/2.0f-keyFont.MeasureString(content).Y/2.0f), color);
 			sb.End();
 			// Restores the back buffer. Leaving the key texture bound would send later drawing
 			// into it.

@@ -103,8 +103,9 @@ namespace Engine{
 			// adds less than its full length.
 			if (isPlaying && !isPaused) msCurrent += gt.ElapsedGameTime.Milliseconds;
 
-			// At most one frame advances per update, however much time has accumulated.
-			if (msCurrent >= msPerFrame){
+			// At most one frame advances per update, however much time has accumulated, and none
+			// while paused.
+			if (!isPaused && msCurrent >= msPerFrame){
 				msCurrent -= msPerFrame;
 				var endOfSequence = false;
 				if (endFrame >= startFrame){

@@ -102,9 +102,9 @@ namespace Engine
 					// current 650, this gives 0.5.
 					k.Draw (actualPosition, 1.0f-(actualPosition.Y-position.Y)/(screenHeight-position.Y));
 				} else {
-					// Closing fades out and reaches 0 at the bottom. With screenHeight 800 and
-					// current 650, (800-650)/500 gives 0.3.
-					k.Draw (actualPosition, (position.Y-actualPosition.Y)/(screenHeight-300));
+					// Closing fades out over the panel's 300 and reaches 0 at the bottom. With
+					// screenHeight 800 and current 650, (800-650)/300 gives 0.5.
+					k.Draw (actualPosition, (position.Y-actualPosition.Y)/300);
 				}
 			}
 		}

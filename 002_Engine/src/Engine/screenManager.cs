@@ -72,7 +72,7 @@ namespace Engine
         /// transform's X and Y scale), e.g. 800x480 at scale 1.5 gives 1200x720. The constructor's
         /// targets are unscaled until this runs.
         /// </summary>
-        public void init () { lastScreen = new RenderTarget2D(gd, (int)(screenSizeX * MUAdv.MonsterUpAdventures.globalTransformation.M11), (int)(screenSizeY * MUAdv.MonsterUpAdventures.globalTransformation.M22));
+        public void init () { lastScreen.Dispose(); currentScreenRT.Dispose(); lastScreen = new RenderTarget2D(gd, (int)(screenSizeX * MUAdv.MonsterUpAdventures.globalTransformation.M11), (int)(screenSizeY * MUAdv.MonsterUpAdventures.globalTransformation.M22));
             currentScreenRT = new RenderTarget2D(gd, (int)(screenSizeX * MUAdv.MonsterUpAdventures.globalTransformation.M11), (int)(screenSizeY * MUAdv.MonsterUpAdventures.globalTransformation.M22)); }
 
         public void setScreenEffect (transition newTransition) { currentTransition = newTransition; }
@@ -273,13 +273,14 @@ namespace Engine
 
                     gd.Viewport = MUAdv.MonsterUpAdventures.gameViewport;
                     spriteBatch.Begin();
-                    // The clear comes after Begin but before any sprite is flushed, so it wipes
-                    // whatever was drawn before, including the fade frame just drawn directly.
-                    gd.Clear(Color.Black);
+                    // The clear comes after Begin but before any sprite is flushed; the fade frame,
+                    // drawn directly, is kept.
+                    if (currentTransition != transition.fade) gd.Clear(Color.Black);
 
                     switch (currentTransition)
                     {
                         case transition.none:
+                            spriteBatch.Draw(currentScreenRT, Vector2.Zero, Color.White);
                             break;
                         case transition.flyUp:
                             // Both images move together. The old one leaves by timer times height

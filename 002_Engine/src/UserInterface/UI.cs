@@ -70,6 +70,9 @@ namespace UserInterface
 		public void update (Vector2 newOffsetVector)
 		{
 			offsetVector = newOffsetVector;
+			foreach (control c in allControls.Values) {
+				c.setOffsetVector (offsetVector);
+			}
 			update ();
 		}
 
@@ -481,9 +484,8 @@ namespace UserInterface
 
 			public void onPushed (object sender, TouchEventArgs e)
 			{
-				// Pressed, Clicked and Moved are invoked without a null check. Callers in update
-				// check Pressed and Moved, but Clicked is raised whenever Released has handlers,
-				// so a control needs a Clicked handler too.
+				// Pressed and Moved are invoked without a null check; callers in update check them.
+				// Clicked is raised whenever Released has handlers, so onClick checks it.
 				Pressed.Invoke (sender, new TouchEventArgs (e.Position, e.touchId));
 				// The touch id is stored after handlers run, so handlers see the previous id
 				// through getTouchId.
@@ -492,7 +494,9 @@ namespace UserInterface
 
 			public void onClick (object sender, TouchEventArgs e)
 			{
-				Clicked.Invoke (sender, new TouchEventArgs (e.Position, e.touchId));
+				if (Clicked != null) {
+					Clicked.Invoke (sender, new TouchEventArgs (e.Position, e.touchId));
+				}
 			}
 
 			public void onMoved (object sender, TouchEventArgs e)
@@ -921,11 +925,10 @@ namespace UserInterface
 					for (int i = selectedCardIndex; i < cards.Count; i++) {
 						cards [i].setPosition (getPosition () + new Vector2 ((i - selectedCardIndex) * distanceBetweenCards, 0));
 					}
-					// The loop stops at index 1, so card 0 is not placed when the selected card is
-					// past it. The sign here gives positions left of centre only because i is at
-					// most the selected index.
-					for (int i = selectedCardIndex; i > 0; i--) {
-						cards [i].setPosition (getPosition () - new Vector2 ((i - selectedCardIndex) * distanceBetweenCards, 0));
+					// i is at most the selected index, so these cards, down to card 0, go left of
+					// centre.
+					for (int i = selectedCardIndex; i >= 0; i--) {
+						cards [i].setPosition (getPosition () + new Vector2 ((i - selectedCardIndex) * distanceBetweenCards, 0));
 					}
 				}
 			}
@@ -986,7 +989,7 @@ namespace UserInterface
 				}
 				// At rest, or while autoSelect is on, every card moves a tenth of the selected
 				// card's offset, so the selection eases to the centre. selectedCard must be
-				// non-null here, even when the carousel has no cards.
+				// non-null here whenever the carousel has cards.
 				if ((Math.Abs (scrollSpeed) <= 0.001f) || (autoSelect)) {
 					for (int i = 0; i < cards.Count; i++) {
 						cards [i].move (-(selectedCard.getPosition ().X - getPosition ().X) / 10, 0);
@@ -1004,6 +1007,7 @@ namespace UserInterface
 			public void clearCards ()
 			{
 				this.cards.Clear ();
+				this.selectedCard = null;
 			}
 
 			public override void drawControl (SpriteBatch spritebatch)
@@ -1253,6 +1257,7 @@ namespace UserInterface
 			private Texture2D boxIcon;
 			readonly float boxHeight;
 			private int displayPause;
+			private readonly int pauseSteps;
 			private Vector2 position;
 			private int screenWidth = 480;
 			private SpriteBatch sbatch;
@@ -1265,6 +1270,7 @@ namespace UserInterface
 				backTexture = newTexture;
 				iSteps = infoSteps;
 				displayPause = pauseSteps;
+				this.pauseSteps = pauseSteps;
 				boxText = infoText;
 				infoFont = font;
 				sbatch = sb;
@@ -1278,7 +1284,8 @@ namespace UserInterface
 				Released += new ReleasedEventHandler (this.infoReleased);
 				Clicked += new ClickedEventHandler (this.infoClicked);
 				position = getPosition ();
-				// sfx is still null at construction time, so this call never plays anything.
+				// sfx is still null at construction time, so this call never plays anything; update
+				// plays it as each message starts.
 				playSound ();
 				setTexture (backTexture);
 			}
@@ -1345,6 +1352,8 @@ namespace UserInterface
 				if (done && (boxTextBuffer.Count > 0)) {
 					done = false;
 					opening = true;
+					displayPause = pauseSteps;
+					playSound ();
 					scrollY = topScreen ? -boxHeight : 800;
 					boxText = boxTextBuffer [0];
 					boxIcon = boxIconBuffer [0];
@@ -1368,8 +1377,8 @@ namespace UserInterface
 							}
 						}
 					} else {
-						// displayPause is set only in the constructor and is never reset, so only
-						// the first message waits before closing.
+						// displayPause is reset to pauseSteps as each message starts, so every
+						// message waits before closing.
 						if (displayPause > 0) {
 							displayPause--;
 						} else {
@@ -1610,7 +1619,7 @@ namespace UserInterface
 				this.minPosition = 0;
 				// This initial limit uses the font line spacing. setText later uses padding and
 				// spacing instead, so the two can disagree.
-				this.maxPosition = sbFont.LineSpacing * txt.Length - scrollBackTexture.Height;
+				this.maxPosition = Math.Max (minPosition, sbFont.LineSpacing * txt.Length - scrollBackTexture.Height);
 				scrollPosition = minPosition;
 				text = txt;
 				scrollBoxFont = sbFont;
@@ -1652,7 +1661,7 @@ namespace UserInterface
 				text2 = null;
 				text = newTxt;
 				minPosition = 0;
-				maxPosition = padding + (text.Length * spacing) - scrollBackTexture.Height;
+				maxPosition = Math.Max (minPosition, padding + (text.Length * spacing) - scrollBackTexture.Height);
 			}
 
 			public void setText (string[] newTxt, long[] newTxt2)
@@ -1660,7 +1669,7 @@ namespace UserInterface
 				text2 = newTxt2;
 				text = newTxt;
 				minPosition = 0;
-				maxPosition = padding + (text.Length * spacing) - scrollBackTexture.Height;
+				maxPosition = Math.Max (minPosition, padding + (text.Length * spacing) - scrollBackTexture.Height);
 			}
 
 			public void scrollBoxClicked (object sender, TouchEventArgs e)
@@ -1758,9 +1767,8 @@ namespace UserInterface
 						(int)(scrollBackTexture.Height * controlMatrix.M22));
 					spritebatch.GraphicsDevice.Viewport = newViewport;
 					spritebatch.Begin (SpriteSortMode.Deferred, null, null, null, null, null, controlMatrix);
-					// text must hold at least one entry. An empty first line skips drawing of the
-					// whole list.
-					if (text [0] != string.Empty) {
+					// An empty list, or an empty first line, skips drawing of the whole list.
+					if (text.Length > 0 && text [0] != string.Empty) {
 						for (int i = 0; i < text.Length; i++) {
 							string teext = text [i];
 							if (numbered) {

@@ -384,6 +384,7 @@ internal class mainGameScreen : screen
     public void init()
     {
         // Sized to the scaled screen so the distortion covers the whole display.
+        backgroundEffect?.Dispose();
         backgroundEffect = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, (int)(MonsterUpAdventures.screenSizeX * MonsterUpAdventures.globalTransformation.M11), (int)(MonsterUpAdventures.screenSizeY * MonsterUpAdventures.globalTransformation.M22));
     }
 
@@ -505,9 +506,11 @@ internal class mainGameScreen : screen
         gamePauseUI.addControl("levelprogress", new UI.UIprogressBar(new Vector2(40, 400), levelprogressout, levelprogressin, Color.White, 0.8f, 1f, 0f, slingShotTimerMax, 0f));
         Texture2D buy = content.Load<Texture2D>("buttons/buy");
         if (General._isStoreEnabled)
+        {
             gameOverUI.addControl("buy", new UI.UIbutton(new Vector2(350 - (float)buy.Width / 2f, 450), new Vector2(178, -buy.Height), buy, buy, Color.White, 1f, Vector2.One));
-        ((gameOverUI.getControl("buy") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
-        gameOverUI.getControl("buy").Clicked += goToShop;
+            ((gameOverUI.getControl("buy") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
+            gameOverUI.getControl("buy").Clicked += goToShop;
+        }
 
 
         Texture2D quit2 = content.Load<Texture2D>("buttons/quit");
@@ -655,6 +658,8 @@ internal class mainGameScreen : screen
         bombFuseParticleSystem.setPause(false);
         snowStepParticleSystem.setPause(false);
         loseDiamondsParticleSystem.setPause(false);
+        removeParticleSystems();
+        MonsterUpAdventures.accelSensor.CurrentValueChanged -= AccelerometerReadingChanged;
         currentManager.removeScreen("restartScreen"); // the previous restart's screen, done
         screen newscreen = new restartScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
         currentManager.addScreen(newscreen);
@@ -1155,7 +1160,7 @@ internal class mainGameScreen : screen
                 newColor = Color.Red;
             else
                 newColor = Color.White;
-            MonsterUpAdventures.spriteBatch.DrawString(newFont_big, rubinsCollected.ToString(), new Vector2(400 - sf.MeasureString(rubinsCollected.ToString()).X, 10 + yPosition), newColor);
+            MonsterUpAdventures.spriteBatch.DrawString(newFont_big, rubinsCollected.ToString(), new Vector2(400 - newFont_big.MeasureString(rubinsCollected.ToString()).X, 10 + yPosition), newColor);
 
             // The pop-out icon scale decays back to 1 by a fiftieth of the excess each frame.
             if (diamondIconScale > 1)
@@ -1220,7 +1225,7 @@ internal class mainGameScreen : screen
 
         // With the field or flame effect, the background is first drawn into a render target so it
         // can be distorted.
-        if (fieldActive || flamesActive)
+        if ((fieldActive || flamesActive) && !MonsterUpAdventures.lowMemoryDevice)
         {
             MonsterUpAdventures.spriteBatch.End();
             MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(backgroundEffect);
@@ -1234,7 +1239,7 @@ internal class mainGameScreen : screen
         else
             MonsterUpAdventures.spriteBatch.Draw(background, Vector2.Zero, Color.White);
 
-        // On low-memory devices effects are never initialised, so the target is left unused.
+        // On low-memory devices effects are never initialised, so the target is not used.
         if ((fieldActive || flamesActive) && !MonsterUpAdventures.lowMemoryDevice)
         {
             MonsterUpAdventures.spriteBatch.End();
@@ -2330,6 +2335,7 @@ internal class mainGameScreen : screen
     /// </summary>
     private void die(bool goToShop) {
         removeParticleSystems();
+        MonsterUpAdventures.accelSensor.CurrentValueChanged -= AccelerometerReadingChanged;
         gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame + "totalDiamonds", 0, Microsoft.Xna.Framework.Game.Activity) + diamondsCollected, Microsoft.Xna.Framework.Game.Activity);
         gameSettings.AddOrUpdateValue("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", gameSettings.GetValueOrDefault<int>("game" + MonsterUpAdventures.currentSavedGame + "totalRubins", 0, Microsoft.Xna.Framework.Game.Activity) + rubinsCollected, Microsoft.Xna.Framework.Game.Activity);
         gameSettings.saveSettings();
@@ -2549,8 +2555,8 @@ internal class mainGameScreen : screen
                 float startFade = 0f;
                 if (outcomeTimer < 130) {
                     // From 120 to 130 the stamp shrinks from scale 5 to 1 while fading in.
-                    newScale = ((1f - ((outcomeTimer - 130f) / 10f)) * 4f) + 1f;
-                    startFade = (outcomeTimer - 130f) / 10;
+                    newScale = ((1f - ((outcomeTimer - 120f) / 10f)) * 4f) + 1f;
+                    startFade = (outcomeTimer - 120f) / 10;
                 } else {
                     startFade = 1;
                 }
@@ -2981,7 +2987,8 @@ internal class mainGameScreen : screen
         } else {
             if (wheel_is_done) {
                 if (outcomeTimer > 1 && outcomeTimer < 501) {
-                    outcomeTimer = 501;
+                    // The next draw steps to 130, which settles the result and freezes at 501.
+                    outcomeTimer = 129;
                 }
                 else {
                     die(false);

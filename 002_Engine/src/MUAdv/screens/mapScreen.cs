@@ -34,7 +34,7 @@ namespace MUAdv.screens {
         bool loading=false, lastRender=false;
         /// <summary>
         /// The 8x10 grid of 60x80 tiles cut from renderedMap for the crumble transition. It is
-        /// built once, on the first loading frame, and reused after that.
+        /// built on the first loading frame of each crumble; goToGame disposes the old one.
         /// </summary>
         List<RenderTarget2D> renderedMapPieces=new List<RenderTarget2D>();
         float loadingTimer=0;
@@ -89,6 +89,7 @@ namespace MUAdv.screens {
         /// 8x10 tiles of 60x80 each.
         /// </summary>
         void init() {
+            renderedMap?.Dispose();
             renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 480, 800);
         }
 
@@ -169,7 +170,7 @@ namespace MUAdv.screens {
             while (TouchPanel.IsGestureAvailable) {
                 TouchPanel.ReadGesture();
             }
-            TouchPanel.EnabledGestures = GestureType.Tap | GestureType.FreeDrag | GestureType.Hold;
+            TouchPanel.EnabledGestures = GestureType.Tap | GestureType.FreeDrag | GestureType.Flick;
         }
 
         void lockAllLevels(object level) {
@@ -414,6 +415,8 @@ namespace MUAdv.screens {
         void goToGame(object sender, TouchEventArgs e) {
             loading = true;
             loadingTimer = 0;
+            renderedMapPieces.ForEach(piece => piece.Dispose());
+            renderedMapPieces.Clear();
         }
 
         void initLevelChain() {
@@ -680,8 +683,8 @@ namespace MUAdv.screens {
                     case GestureType.FreeDrag:
                         this.mapScroll.X += gesture.Delta.X;
                         break;
-                    case GestureType.Hold:
-                        // A hold sets a scroll speed, and the speed decays by dividing by 1.05
+                    case GestureType.Flick:
+                        // A flick sets a scroll speed, and the speed decays by dividing by 1.05
                         // every frame.
                         this.mapScrollSpeed.X = gesture.Delta.X / 30;
                         break;

@@ -77,6 +77,8 @@ namespace MUAdv.screens
         private void init()
         {
             // A 480x800 target matches the 8x10 grid of 60x80 tiles cut from it during loading.
+            this.renderedMap?.Dispose();
+            this.renderedMapPieces.ForEach(piece => piece.Dispose());
             this.renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 480, 800);
             this.renderedMapPieces = new List<RenderTarget2D>();
         }

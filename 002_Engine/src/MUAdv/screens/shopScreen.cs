@@ -160,9 +160,9 @@ namespace MUAdv.screens
             else
             {
                 shopUI.addControl("buy", new UIbutton(new Vector2(240 - (buttonTexture.Width / 2f), 520), new Vector2(178, -buttonTexture.Height), buttonTexture, buttonTexture, Color.White, 1f, Vector2.One));
+                (shopUI.getControl("buy") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
+                shopUI.getControl("buy").Clicked += new UI.control.ClickedEventHandler(goToBuyNow);
             }
-            (shopUI.getControl("buy") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
-            shopUI.getControl("buy").Clicked += new UI.control.ClickedEventHandler(goToBuyNow);
 
             buttonTexture = content.Load<Texture2D>("cards/monster1special");
             shopUI.addControl("specialpower", new UIbutton(new Vector2(240 - (buttonTexture.Width / 2f), 320), new Vector2(240 - (buttonTexture.Width / 2f), -buttonTexture.Height), buttonTexture, buttonTexture, Color.White, 1f, Vector2.One));
@@ -173,7 +173,7 @@ namespace MUAdv.screens
             shopUI.getControl("select").Clicked += new UI.control.ClickedEventHandler(switchMonster);
 
             (shopUI.getControl("unlock") as UIbutton).setPushEffect(0);
-            (shopUI.getControl("buy") as UIbutton).setPushEffect(0);
+            (shopUI.getControl("buy") as UIbutton)?.setPushEffect(0);
             (shopUI.getControl("select") as UIbutton).setPushEffect(0);
 
             heroShop = new Sprite(content.Load<Texture2D>("monsters/monster" + currentHeroID.ToString()), new Vector2(75, 600), 20, 5, 4, 0.9f);
