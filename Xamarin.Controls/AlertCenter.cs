@@ -212,15 +212,15 @@ namespace Xamarin.Controls
 
 
 			// Create TextView
-			var params2 = new RelativeLayout.LayoutParams (WindowManagerLayoutParams.WrapContent, WindowManagerLayoutParams.WrapContent);
-			params2.AddRule (LayoutRules.RightOf, imageView.Id);
-			params2.AddRule (LayoutRules.AlignBottom, imageView.Id);
-			params2.AddRule (LayoutRules.Below, TitleTextView.Id);
+			var bodyParams = new RelativeLayout.LayoutParams (WindowManagerLayoutParams.WrapContent, WindowManagerLayoutParams.WrapContent);
+			bodyParams.AddRule (LayoutRules.RightOf, imageView.Id);
+			bodyParams.AddRule (LayoutRules.AlignBottom, imageView.Id);
+			bodyParams.AddRule (LayoutRules.Below, TitleTextView.Id);
 
 			BodyTextView = new TextView (context);
 			BodyTextView.Id = 8003;
 			BodyTextView.SetTextColor (Android.Graphics.Color.Black);
-			this.AddView (BodyTextView, params2);
+			this.AddView (BodyTextView, bodyParams);
 		}
 
 

@@ -54,9 +54,9 @@ namespace Engine
 			return new Vector2 (texSprite.Width / frameColumns, texSprite.Height / frameRows);
 		}
 		
-		public void setEnabled(bool enabl)
+		public void setEnabled(bool newEnabled)
 		{
-			enabled = enabl;
+			enabled = newEnabled;
 		}
 		
 		public bool getEnabled()

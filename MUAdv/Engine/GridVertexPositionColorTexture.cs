@@ -16,9 +16,9 @@ namespace Engine
 		/// Vertices are stored row by row with index = y*(Width+1) + x. A 2x1 grid gives 6 vertices
 		/// and 12 indices.
 		/// </summary>
-		public void BuildGeometry(int colums, int rows, Vector2 cellSize) {
+		public void BuildGeometry(int columns, int rows, Vector2 cellSize) {
 			//store grid data
-			Width = colums;
+			Width = columns;
 			Height = rows;
 			CellSize = cellSize;
 

@@ -58,7 +58,7 @@ namespace Engine
 		float alpha = 1.0f;
 		int screenWidth = 480;
 		int screenHeight = 800;
-		// css
+		// key sizes
 		float keyHeight = 72.0f;
 		float keySpace = 2.0f;
 
@@ -155,13 +155,13 @@ namespace Engine
 		}
 
 		public void Tap(Vector2 touchPosition) {
-			String tempContent = String.Empty;
+			String tappedContent = String.Empty;
 			foreach (KeyButton k in allKeys) {
 				// Hit-testing uses the target position, not actualPosition, so during a slide taps
 				// land on the final layout. Only the first matching key counts.
 				if (k.isInArea (touchPosition-position)) {
-					tempContent = k.getContent();
-					if (tempContent != String.Empty) {
+					tappedContent = k.getContent();
+					if (tappedContent != String.Empty) {
 						k.Tap ();
 						// The tap sound plays for every key, commands included, before any
 						// key-specific sound.
@@ -173,25 +173,25 @@ namespace Engine
 				}
 			}
 			//and now for the big if else
-			if (tempContent == "AB") {
+			if (tappedContent == "AB") {
 				switchToType(keyboardType.QWERTY);
-			} else if (tempContent == "ab") {
+			} else if (tappedContent == "ab") {
 				switchToType(keyboardType.qwerty);
-			} else if (tempContent == "@#") {
+			} else if (tappedContent == "@#") {
 				switchToType (keyboardType.symbols);
-			} else if (tempContent == "123") {
+			} else if (tappedContent == "123") {
 				switchToType (keyboardType.numeric2);
-			} else if (tempContent == "ok") {
+			} else if (tappedContent == "ok") {
 				toggle (true);
 				if (soundsEnabled) {
 					enterSfx.Play();
 				}
-			} else if (tempContent == "space") {
+			} else if (tappedContent == "space") {
 				text = text + " ";
 				if (soundsEnabled) {
 					spaceSfx.Play();
 				}
-			} else if (tempContent == "del") {
+			} else if (tappedContent == "del") {
 				// On empty text, del changes nothing but still plays its sound.
 				if (text.Length > 0) {
 					text = text.Substring(0,text.Length-1);
@@ -200,9 +200,9 @@ namespace Engine
 					deleteSfx.Play();
 				}
 			} else {
-				text = text + tempContent;
+				text = text + tappedContent;
 			}
-			if (tempContent != String.Empty) {
+			if (tappedContent != String.Empty) {
 				Tapped (this);
 			}
 		}

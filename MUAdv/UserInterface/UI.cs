@@ -341,9 +341,9 @@ namespace UserInterface
 				return rect_full;
 			}
 
-			public void setTouchId (int nTouId)
+			public void setTouchId (int newTouchId)
 			{
-				touchId = nTouId;
+				touchId = newTouchId;
 			}
 
 			public int getTouchId ()
@@ -719,10 +719,10 @@ namespace UserInterface
 			/// <summary>
 			/// The first argument is the pushed texture and the second is the up texture.
 			/// </summary>
-			public void setTextures (Texture2D tex1, Texture2D tex2)
+			public void setTextures (Texture2D newPushedTexture, Texture2D newUpTexture)
 			{
-				this.pushedTexture = tex1;
-				this.upTexture = tex2;
+				this.pushedTexture = newPushedTexture;
+				this.upTexture = newUpTexture;
 				this.setTexture (this.upTexture);
 			}
 
@@ -1107,12 +1107,12 @@ namespace UserInterface
 				return this.texCard;
 			}
 
-			public void draw (SpriteBatch spritebatch, float verticalOffset)
+			public void draw (SpriteBatch spritebatch, float horizontalOffset)
 			{
-				this.draw (spritebatch, verticalOffset, drawMethod.method4);
+				this.draw (spritebatch, horizontalOffset, drawMethod.method4);
 			}
 
-			public void draw (SpriteBatch spritebatch, float verticalOffset, drawMethod currentDrawMethod)
+			public void draw (SpriteBatch spritebatch, float horizontalOffset, drawMethod currentDrawMethod)
 			{
 				// Cards with a scale of zero or less are skipped. That happens beyond
 				// distanceBetweenCards times Count from the centre.
@@ -1125,20 +1125,20 @@ namespace UserInterface
 							spritebatch.Draw (texCard, position, cardRect, Color.White, 2 * MathHelper.Pi / scale, Vector2.Zero, scale, SpriteEffects.None, 1f);
 							break;
 						case drawMethod.method3:
-							spritebatch.Draw (texCard, new Vector2 (0.5f * verticalOffset, 0) + new Vector2 (position.X * 0.5f, position.Y) + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
+							spritebatch.Draw (texCard, new Vector2 (0.5f * horizontalOffset, 0) + new Vector2 (position.X * 0.5f, position.Y) + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
 							break;
 						case drawMethod.method4:
-							spritebatch.Draw (texCard, new Vector2 (verticalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
+							spritebatch.Draw (texCard, new Vector2 (horizontalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
 							break;
 						case drawMethod.method5:
 							// The width shrinks with the cube of scale and the height with the
 							// sixth power, both clamped to at least 0.1.
-							spritebatch.Draw (texCard, new Vector2 (verticalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, new Vector2 (MathHelper.Clamp ((float)Math.Pow ((double)scale, 3d), 0.1f, 1f), MathHelper.Clamp ((float)Math.Pow ((double)scale, 6d), 0.1f, 1f)), SpriteEffects.None, 1f);
+							spritebatch.Draw (texCard, new Vector2 (horizontalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, new Vector2 (MathHelper.Clamp ((float)Math.Pow ((double)scale, 3d), 0.1f, 1f), MathHelper.Clamp ((float)Math.Pow ((double)scale, 6d), 0.1f, 1f)), SpriteEffects.None, 1f);
 							break;
 						case drawMethod.method6:
 							// Smaller cards are raised by up to 50 units, in proportion to how
 							// much they have shrunk.
-							spritebatch.Draw (texCard, new Vector2 (verticalOffset, 0) + position + (cardOrigin) - new Vector2 (0, (1 - scale) * 50), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
+							spritebatch.Draw (texCard, new Vector2 (horizontalOffset, 0) + position + (cardOrigin) - new Vector2 (0, (1 - scale) * 50), cardRect, Color.White, 0f, cardOrigin, scale, SpriteEffects.None, 1f);
 							break;
 				
 					}
@@ -1610,11 +1610,11 @@ namespace UserInterface
 			private float scrollSpeed;
 			private int spacing = 35;
 			private string[] text;
-			private long[] text2;
+			private long[] secondColumn;
 
-			public UIscrollBox (Vector2 newPosition, Texture2D nexTex, Color newColor, float newAlpha, float newScale, string[] txt, SpriteFont sbFont) : base (newPosition, nexTex, newColor, newAlpha, newScale)
+			public UIscrollBox (Vector2 newPosition, Texture2D newTex, Color newColor, float newAlpha, float newScale, string[] txt, SpriteFont sbFont) : base (newPosition, newTex, newColor, newAlpha, newScale)
 			{
-				scrollBackTexture = nexTex;
+				scrollBackTexture = newTex;
 				boxPosition = newPosition;
 				this.minPosition = 0;
 				// This initial limit uses the font line spacing. setText later uses padding and
@@ -1627,7 +1627,7 @@ namespace UserInterface
 				Pressed += new PressedEventHandler (this.scrollBoxPressed);
 				Released += new ReleasedEventHandler (this.scrollBoxReleased);
 				Clicked += new ClickedEventHandler (this.scrollBoxClicked);
-				setTexture (nexTex);  
+				setTexture (newTex);  
 			}
 
 			public void resetScrolling ()
@@ -1642,9 +1642,9 @@ namespace UserInterface
 				spacing = newSpacing;
 			}
 
-			public void setNumbered (bool newNu)
+			public void setNumbered (bool newNumbered)
 			{
-				numbered = newNu;
+				numbered = newNumbered;
 			}
 
 			public void limitText (int size)
@@ -1658,15 +1658,15 @@ namespace UserInterface
 
 			public void setText (string[] newTxt)
 			{
-				text2 = null;
+				secondColumn = null;
 				text = newTxt;
 				minPosition = 0;
 				maxPosition = Math.Max (minPosition, padding + (text.Length * spacing) - scrollBackTexture.Height);
 			}
 
-			public void setText (string[] newTxt, long[] newTxt2)
+			public void setText (string[] newTxt, long[] newSecondColumn)
 			{
-				text2 = newTxt2;
+				secondColumn = newSecondColumn;
 				text = newTxt;
 				minPosition = 0;
 				maxPosition = Math.Max (minPosition, padding + (text.Length * spacing) - scrollBackTexture.Height);
@@ -1770,16 +1770,16 @@ namespace UserInterface
 					// An empty list, or an empty first line, skips drawing of the whole list.
 					if (text.Length > 0 && text [0] != string.Empty) {
 						for (int i = 0; i < text.Length; i++) {
-							string teext = text [i];
+							string lineText = text [i];
 							if (numbered) {
 								// Numbered lines are cut to 15 characters, leaving room for the
 								// index prefix. Others are cut to 29.
-								if (teext.Length > 15) {
-									teext = text [i].Substring (0, 15);
+								if (lineText.Length > 15) {
+									lineText = text [i].Substring (0, 15);
 								}
 							} else {
-								if (teext.Length > 29) {
-									teext = text [i].Substring (0, 29);
+								if (lineText.Length > 29) {
+									lineText = text [i].Substring (0, 29);
 								}
 							}
 							float yPos = padding + (spacing * i) - scrollPosition;
@@ -1788,16 +1788,16 @@ namespace UserInterface
 								// visible lines, are drawn.
 								if (yPos < scrollBackTexture.Height && yPos > -50) {
 									if (numbered) {
-										drawString (((i + 1).ToString () + "." + teext), 2f, padding * 1.5f, yPos, Color.White, scrollBoxFont, spritebatch);
+										drawString (((i + 1).ToString () + "." + lineText), 2f, padding * 1.5f, yPos, Color.White, scrollBoxFont, spritebatch);
 									} else {
-										drawString (teext, 2f, padding * 1.5f, yPos, Color.White, scrollBoxFont, spritebatch);
+										drawString (lineText, 2f, padding * 1.5f, yPos, Color.White, scrollBoxFont, spritebatch);
 									}
 
-									if (text2 != null) {
+									if (secondColumn != null) {
 										// The second column is right-aligned to padding from the
-										// box's right edge. text2 must be at least as long as
+										// box's right edge. secondColumn must be at least as long as
 										// text.
-										drawString (text2 [i].ToString (), 2f, scrollBackTexture.Width - padding - scrollBoxFont.MeasureString (text2 [i].ToString ()).X, yPos, Color.White, scrollBoxFont, spritebatch);
+										drawString (secondColumn [i].ToString (), 2f, scrollBackTexture.Width - padding - scrollBoxFont.MeasureString (secondColumn [i].ToString ()).X, yPos, Color.White, scrollBoxFont, spritebatch);
 									}
 								}
 							}
@@ -1813,7 +1813,7 @@ namespace UserInterface
 		public class UItext : control
 		{
 
-			public UItext (Vector2 newPosition, Texture2D nexTex, Color newColor, byte newAlpha, float newScale, string contentText, SpriteFont sprF) : base (newPosition, nexTex, newColor, newAlpha, newScale)
+			public UItext (Vector2 newPosition, Texture2D newTex, Color newColor, byte newAlpha, float newScale, string contentText, SpriteFont sprF) : base (newPosition, newTex, newColor, newAlpha, newScale)
 			{
 				textString = contentText;
 				font = sprF;

@@ -37,14 +37,14 @@ namespace MUAdv.screens
             screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
             currentManager.addScreen(tmp);
             currentManager.switchToScreen("mainMenu", true);
-            grantAchievementAndPlayMusic();
+            playInGameMusic();
         }
 
         /// <summary>
         /// Music restarts only when the music setting is on. The volume comes from saved settings,
         /// with 0.5 when none is stored.
         /// </summary>
-        void grantAchievementAndPlayMusic()
+        void playInGameMusic()
         {
             if (MonsterUpAdventures.music)
             {
@@ -173,7 +173,7 @@ namespace MUAdv.screens
                                 screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
                                 currentManager.addScreen(tmp);
                                 currentManager.switchToScreen("mainMenu", true);
-                                grantAchievementAndPlayMusic();
+                                playInGameMusic();
                             }
                         }
                     }
@@ -184,7 +184,7 @@ namespace MUAdv.screens
                         screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
                         currentManager.addScreen(tmp);
                         currentManager.switchToScreen("mainMenu", true);
-                        grantAchievementAndPlayMusic();
+                        playInGameMusic();
                     }
                 }
             }

@@ -1526,14 +1526,14 @@ internal class mainGameScreen : screen
             // have scrolled off or been used.
             if (!multiplayer && currentPlatforms <= 2 && finalOutcome == gameOutcome.none) {
                 finalOutcome = gameOutcome.passed;
-                deadEqualsTrue();
+                endRun();
             } else if (multiplayer && sync && currentPlatforms <= 2 && finalOutcome == gameOutcome.none) {
                 finalOutcome = gameOutcome.passed;
-                deadEqualsTrue();
+                endRun();
             }
         } else if (!minionIsAlive && finalOutcome != gameOutcome.passed) {
             finalOutcome = gameOutcome.passed;
-            deadEqualsTrue();
+            endRun();
         }
 
         oldPercentage = 1f - percentage;
@@ -1847,11 +1847,11 @@ internal class mainGameScreen : screen
             if (fieldActive) {
 
                 if ((heroSprite.getPosition() - ajewel.getPosition()).Length() < 500) {
-                    Vector2 str = heroSprite.getPosition() - ajewel.getPosition();
-                    str.Normalize();
-                    str = str * 500;
-                    str = str / (heroSprite.getPosition() - ajewel.getPosition()).Length();
-                    ajewel.move(str);
+                    Vector2 pull = heroSprite.getPosition() - ajewel.getPosition();
+                    pull.Normalize();
+                    pull = pull * 500;
+                    pull = pull / (heroSprite.getPosition() - ajewel.getPosition()).Length();
+                    ajewel.move(pull);
                 }
             }
         }
@@ -2025,7 +2025,7 @@ internal class mainGameScreen : screen
                         skullsParticleSystem.AddParticles(heroPosition, Vector2.Zero);
                         inGame = false;
                         finalOutcome = gameOutcome.failed;
-                        deadEqualsTrue();
+                        endRun();
                         if (MonsterUpAdventures.SFX) fallSfx.Play();
                     }
                     heroVelocity.Y = platform.initialJump;
@@ -2132,7 +2132,7 @@ internal class mainGameScreen : screen
                             skullsParticleSystem.AddParticles(heroPosition, Vector2.Zero);
                             inGame = false;
                             finalOutcome = gameOutcome.failed;
-                            deadEqualsTrue();
+                            endRun();
                             if (MonsterUpAdventures.SFX) fallSfx.Play();
                         }
                         else if (ajewel.tag == 1)
@@ -2166,10 +2166,10 @@ internal class mainGameScreen : screen
 
             // Hero 4 bounces on a platform it places itself. One bounce empties the whole meter.
             if (specialPowerActive && heroID == 4 && finalOutcome == gameOutcome.none) {
-                float vec = heroVelocity.Y;
+                float oldVelocityY = heroVelocity.Y;
                 checkPlatform(SpecialPlatform);
                 // A sign change from falling to rising means the special platform was just used.
-                if (heroVelocity.Y < 0 && vec > 0) {
+                if (heroVelocity.Y < 0 && oldVelocityY > 0) {
                     specialPowerMeter = 0;
                     specialPowerActive = false;
                 }
@@ -2282,7 +2282,7 @@ internal class mainGameScreen : screen
             if (dead == false) {
                 skullsParticleSystem.AddParticles(heroPosition, Vector2.Zero);
                 if(multiplayer) finalOutcome = gameOutcome.failed;
-                deadEqualsTrue();
+                endRun();
             }
         }
     }
@@ -2291,7 +2291,7 @@ internal class mainGameScreen : screen
     /// Ends play for any outcome. The powers and weather stop, the timer freezes, and the ending
     /// music depends on finalOutcome, so callers must set finalOutcome first.
     /// </summary>
-    private void deadEqualsTrue() {
+    private void endRun() {
         specialPowerActive = false;
         fieldActive = false;
         flamesActive = false;
@@ -2603,7 +2603,7 @@ internal class mainGameScreen : screen
                 }
             }
         } else {
-            float alpha3 = 0;
+            float wheelAlpha = 0;
             // The wheel slides up from 450 px below, closing a fifth of the remaining gap each
             // frame.
             if (wheelOffset > 0) wheelOffset = wheelOffset - (wheelOffset / 5);
@@ -2628,17 +2628,17 @@ internal class mainGameScreen : screen
             if (outcomeTimer < 50)
             {
                 outcomeTimer++;
-                alpha3 = outcomeTimer / 50f;
+                wheelAlpha = outcomeTimer / 50f;
             } else if (outcomeTimer > 50 && outcomeTimer <= 100)
             {
                 outcomeTimer++;
                 pointer_rotation = 0;
-                alpha3 = 1;
+                wheelAlpha = 1;
             } else if (outcomeTimer > 100)
             {
                 pointer_rotation = 0;
                 outcomeTimer++;
-                alpha3 = 1 - ((outcomeTimer - 100) / 50f);
+                wheelAlpha = 1 - ((outcomeTimer - 100) / 50f);
                 if (outcomeTimer >= 150)
                 {
                     wheel_is_done = true;
@@ -2646,7 +2646,7 @@ internal class mainGameScreen : screen
                 }
             } else if (outcomeTimer == 50)
             {
-                alpha3 = 1f;
+                wheelAlpha = 1f;
                 if (wheel_rotate_speed != 0)
                 {
                     float wheel_displacement;
@@ -2677,44 +2677,44 @@ internal class mainGameScreen : screen
                         // eight branches below each cover a π/4 sector, so every stop pays exactly
                         // one prize. For example, a wheel_rotation of 7.0 gives 2π − (7.0 mod 2π)
                         // ≈ 5.566, which falls in the 7π/4..2π sector.
-                        float degreeRotation = MathHelper.TwoPi - (wheel_rotation % MathHelper.TwoPi);
-                        while (degreeRotation < 0) degreeRotation += MathHelper.TwoPi;
-                        while (degreeRotation > 2 * Math.PI) degreeRotation -= MathHelper.TwoPi;
+                        float stopAngle = MathHelper.TwoPi - (wheel_rotation % MathHelper.TwoPi);
+                        while (stopAngle < 0) stopAngle += MathHelper.TwoPi;
+                        while (stopAngle > 2 * Math.PI) stopAngle -= MathHelper.TwoPi;
                         // Sector 0..π/4 adds 3 rubins straight to this run's count.
-                        if (degreeRotation >= 0 && degreeRotation < MathHelper.Pi / 4) {
+                        if (stopAngle >= 0 && stopAngle < MathHelper.Pi / 4) {
                             rubinsCollected += 3;
                             if (MonsterUpAdventures.SFX) rubinSfx.Play();
-                        } else if (degreeRotation >= MathHelper.Pi / 4 && degreeRotation < MathHelper.Pi / 2) {
+                        } else if (stopAngle >= MathHelper.Pi / 4 && stopAngle < MathHelper.Pi / 2) {
                             diamondsCollected += 10;
                             loseDiamondsParticleSystem.setParticlesNumberLimits(10);
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
-                        } else if (degreeRotation >= MathHelper.Pi / 2 && degreeRotation < ((MathHelper.Pi / 4 * 3))) {
+                        } else if (stopAngle >= MathHelper.Pi / 2 && stopAngle < ((MathHelper.Pi / 4 * 3))) {
                             rubinsCollected += 5;
                             if (MonsterUpAdventures.SFX) rubinSfx.Play();
-                        } else if (degreeRotation >= (MathHelper.Pi / 4 * 3) && degreeRotation < MathHelper.Pi) {
+                        } else if (stopAngle >= (MathHelper.Pi / 4 * 3) && stopAngle < MathHelper.Pi) {
                             if (MonsterUpAdventures.SFX) loseJewelsSfx.Play();
-                        } else if (degreeRotation >= MathHelper.Pi && degreeRotation < ((MathHelper.Pi / 4 * 5))) {
+                        } else if (stopAngle >= MathHelper.Pi && stopAngle < ((MathHelper.Pi / 4 * 5))) {
                             loseDiamondsParticleSystem.setParticlesNumberLimits(5);
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
-                            string sd128 = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
-                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault<int>(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 5, Microsoft.Xna.Framework.Game.Activity);
-                        } else if (degreeRotation >= ((MathHelper.Pi / 4 * 5)) && degreeRotation < ((MathHelper.Pi / 4 * 6))) {
+                            string bonusDiamondsKey = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
+                            gameSettings.AddOrUpdateValue(bonusDiamondsKey, gameSettings.GetValueOrDefault<int>(bonusDiamondsKey, 0, Microsoft.Xna.Framework.Game.Activity) + 5, Microsoft.Xna.Framework.Game.Activity);
+                        } else if (stopAngle >= ((MathHelper.Pi / 4 * 5)) && stopAngle < ((MathHelper.Pi / 4 * 6))) {
                             diamondsCollected += 25;
                             loseDiamondsParticleSystem.setParticlesNumberLimits(25);
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
-                        } else if (degreeRotation >= ((MathHelper.Pi / 4 * 6)) && degreeRotation < ((MathHelper.Pi / 4 * 7))) {
+                        } else if (stopAngle >= ((MathHelper.Pi / 4 * 6)) && stopAngle < ((MathHelper.Pi / 4 * 7))) {
                             // Sector 3π/2..7π/4 returns the token, so the wheel gets another spin.
                             tokensCollected++;
                             if (MonsterUpAdventures.SFX) tokenSfx.Play();
-                        } else if (degreeRotation >= ((MathHelper.Pi / 4 * 7)) && degreeRotation < MathHelper.Pi * 2) {
+                        } else if (stopAngle >= ((MathHelper.Pi / 4 * 7)) && stopAngle < MathHelper.Pi * 2) {
                             loseDiamondsParticleSystem.setParticlesNumberLimits(10);
                             loseDiamondsParticleSystem.AddParticles(new Vector2(240, 400), Vector2.Zero);
                             if (MonsterUpAdventures.SFX) diamondSfx.Play();
-                            string sd128 = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
-                            gameSettings.AddOrUpdateValue(sd128, gameSettings.GetValueOrDefault<int>(sd128, 0, Microsoft.Xna.Framework.Game.Activity) + 10, Microsoft.Xna.Framework.Game.Activity);
+                            string bonusDiamondsKey = "game" + MonsterUpAdventures.currentSavedGame.ToString() + "Level" + level.ToString() + "BonusDiamonds";
+                            gameSettings.AddOrUpdateValue(bonusDiamondsKey, gameSettings.GetValueOrDefault<int>(bonusDiamondsKey, 0, Microsoft.Xna.Framework.Game.Activity) + 10, Microsoft.Xna.Framework.Game.Activity);
                         }
                         // While tokens remain, re-arm the Flick gesture and hold outcomeTimer at
                         // 50, the only value at which the wheel spins.
@@ -2735,8 +2735,8 @@ internal class mainGameScreen : screen
                 }
 
                 MonsterUpAdventures.spriteBatch.Draw(luck, new Vector2(240f - luck.Width / 2f, slingShotTimerMax), null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-                MonsterUpAdventures.spriteBatch.Draw(wheel, new Vector2(250, 900 + wheelOffset), null, Color.White * alpha3, wheel_rotation, new Vector2(wheel.Width / 2f, wheel.Height / 2f), 1f, SpriteEffects.None, 0f);
-                MonsterUpAdventures.spriteBatch.Draw(wheel_pointer, new Vector2(250, 300 + 50 + wheelOffset), null, Color.White * alpha3, pointer_rotation, new Vector2(wheel_pointer.Width / 2f, wheel_pointer.Height / 3f), 1f, SpriteEffects.None, 0f);
+                MonsterUpAdventures.spriteBatch.Draw(wheel, new Vector2(250, 900 + wheelOffset), null, Color.White * wheelAlpha, wheel_rotation, new Vector2(wheel.Width / 2f, wheel.Height / 2f), 1f, SpriteEffects.None, 0f);
+                MonsterUpAdventures.spriteBatch.Draw(wheel_pointer, new Vector2(250, 300 + 50 + wheelOffset), null, Color.White * wheelAlpha, pointer_rotation, new Vector2(wheel_pointer.Width / 2f, wheel_pointer.Height / 3f), 1f, SpriteEffects.None, 0f);
                 MonsterUpAdventures.spriteBatch.End();
             }
         }
@@ -2843,11 +2843,11 @@ internal class mainGameScreen : screen
                     } else if (strarr[3].Contains("iwin")) {
                         inGame = false;
                         finalOutcome = gameOutcome.failed;
-                        deadEqualsTrue();
+                        endRun();
                     } else if (strarr[3].Contains("youwin")) {
                         inGame = false;
                         finalOutcome = gameOutcome.passed;
-                        deadEqualsTrue();
+                        endRun();
                     } else if (strarr[3].Contains("start")) {
                         sync = true;
                         inGame = true;

@@ -19,10 +19,10 @@ namespace MUAdv.screens {
     class mapScreen : screen {
         List<Sprite> clouds = new List<Sprite>();
         /// <summary>
-        /// Parallel to clouds by index: cloundSpeed[i] and cloudsMovementRadius[i] belong to
+        /// Parallel to clouds by index: cloudsSpeed[i] and cloudsMovementRadius[i] belong to
         /// clouds[i], so the three lists must always grow and shrink together.
         /// </summary>
-        List<float> cloundSpeed = new List<float>();
+        List<float> cloudsSpeed = new List<float>();
         List<float> cloudsMovementRadius = new List<float>();
         Texture2D mapLeft, mapRight, mapRightLocked,mapRightLocked2, mapLeft2, mapRight2;
         bool alt = false, showHand =false;
@@ -57,11 +57,11 @@ namespace MUAdv.screens {
         List<levelIcon> levels = new List<levelIcon>();
 
         /// <summary>
-        /// tempLevelIcon is the waypoint the hero is walking toward right now. currentLevelIcon is
-        /// the stage the player selected. The hero steps through the chain one icon at a time until
-        /// the two match.
+        /// waypointLevelIcon is the waypoint the hero is walking toward right now. currentLevelIcon
+        /// is the stage the player selected. The hero steps through the chain one icon at a time
+        /// until the two match.
         /// </summary>
-        levelIcon tempLevelIcon, currentLevelIcon;
+        levelIcon waypointLevelIcon, currentLevelIcon;
 
         UI mapUI;
         double previousGameTime;
@@ -118,12 +118,12 @@ namespace MUAdv.screens {
             // is 0.5 to 0.7, and the speed and radius factors are in [0,1).
             for (int i = 0; i < 10; i++) {
                 clouds.Add(new Sprite(cloud1, new Vector2((float)rand.NextDouble() * mapLeft.Width * 4, (float)rand.NextDouble() * 150), 1, 0.5f + (0.2f) * (float)rand.NextDouble()));
-                cloundSpeed.Add((float) rand.NextDouble());
+                cloudsSpeed.Add((float) rand.NextDouble());
                 cloudsMovementRadius.Add((float)rand.NextDouble());
             }
             for (int i = 0; i < 10; i++) {
                 clouds.Add(new Sprite(cloud2, new Vector2((float)rand.NextDouble() * mapLeft.Width * 4, (float)rand.NextDouble() * 150), 1, 0.5f + (0.2f) * (float)rand.NextDouble()));
-                cloundSpeed.Add((float)rand.NextDouble());
+                cloudsSpeed.Add((float)rand.NextDouble());
                 cloudsMovementRadius.Add((float)rand.NextDouble());
             }
 
@@ -189,7 +189,7 @@ namespace MUAdv.screens {
             for (int i = 0; i < levels.Count; i++) {
                 if (levels[i].levelName == newLevelName) {
                     currentLevelIcon = levels[i];
-                    this.tempLevelIcon = currentLevelIcon;
+                    this.waypointLevelIcon = currentLevelIcon;
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace MUAdv.screens {
                 Leave += new LeaveScreen(this.leaveMap);
             }
 
-            tempLevelIcon = currentLevelIcon;
+            waypointLevelIcon = currentLevelIcon;
             // This must run before heroMapPosition is read: unlockLevels sets currentLevelIcon to
             // levels[0] when it is still null.
             unlockSavedLevels(this);
@@ -318,17 +318,17 @@ namespace MUAdv.screens {
             heroMoveAnimation.setAnimationType(SpriteAnimation.animationType.pingPong);
             heroMap.addAnimation(heroMoveAnimation);
             heroMap.setCurrentAnimation("move");
-            Texture2D startButtenTexture = content.Load<Texture2D>("buttons/start");
-            mapUI.addControl("start", new UIbutton(new Vector2(50, 680), startButtenTexture, startButtenTexture, Color.White, 1, 1));
+            Texture2D buttonTexture = content.Load<Texture2D>("buttons/start");
+            mapUI.addControl("start", new UIbutton(new Vector2(50, 680), buttonTexture, buttonTexture, Color.White, 1, 1));
             mapUI.getControl("start").Clicked += new UI.control.ClickedEventHandler(goToGame);
             (mapUI.getControl("start") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
             (mapUI.getControl("start") as UIbutton).setSpringPowers(0, 0);
             (mapUI.getControl("start") as UIbutton).enable(false);
 
-            startButtenTexture = content.Load<Texture2D>("buttons/shop");
+            buttonTexture = content.Load<Texture2D>("buttons/shop");
             // Shop and start sit at the same spot. Only the one that matches the selection is
             // enabled, and both lead to goToGame.
-            mapUI.addControl("shop", new UIbutton(new Vector2(50, 680), startButtenTexture, startButtenTexture, Color.White, 1, 1));
+            mapUI.addControl("shop", new UIbutton(new Vector2(50, 680), buttonTexture, buttonTexture, Color.White, 1, 1));
             mapUI.getControl("shop").Clicked += new UI.control.ClickedEventHandler(goToGame);
             (mapUI.getControl("shop") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
             (mapUI.getControl("shop") as UIbutton).setSpringPowers(0, 0);
@@ -358,13 +358,13 @@ namespace MUAdv.screens {
             // right.
             foreach(int i in MonsterUpAdventures.levelsMinions) {
                 if (!levels[i].isLocked()) {
-                    Sprite temp = new Sprite(content.Load<Texture2D>("minions/minion" + i), levels[i].getPosition() + mapScroll, 8, 5, 4, 0.9f);
+                    Sprite minion = new Sprite(content.Load<Texture2D>("minions/minion" + i), levels[i].getPosition() + mapScroll, 8, 5, 4, 0.9f);
                     SpriteAnimation miniAnimation = new SpriteAnimation("move", 0, 9, 20);
                     miniAnimation.setAnimationType(SpriteAnimation.animationType.pingPong);
-                    temp.addAnimation(miniAnimation);
-                    temp.setCurrentAnimation("move");
-                    temp.setScale(0.3f);
-                    miniMinions.Add(temp);
+                    minion.addAnimation(miniAnimation);
+                    minion.setCurrentAnimation("move");
+                    minion.setScale(0.3f);
+                    miniMinions.Add(minion);
                     miniMinionsCenter.Add(levels[i].getPosition().X + mapScroll.X+20);
                     miniMinionsSpeed.Add(0);
                 }
@@ -574,14 +574,14 @@ namespace MUAdv.screens {
                 if (renderedMapPieces.Count == 0) {
                     for (int i = 0; i < 8; i++) {
                         for (int j = 0; j < 10; j++) {
-                            RenderTarget2D temp = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 60, 80);
+                            RenderTarget2D piece = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 60, 80);
 
-                            MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(temp);
+                            MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(piece);
                             this.currentManager.getSpriteBatch().Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
                             this.currentManager.getSpriteBatch().Draw(renderedMap, Vector2.Zero, new Rectangle(i * 60, j * 80, 60, 80), Color.White);
                             this.currentManager.getSpriteBatch().End();
                             MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(null);
-                            renderedMapPieces.Add(temp);
+                            renderedMapPieces.Add(piece);
                         }
                     }
                 }
@@ -646,8 +646,8 @@ namespace MUAdv.screens {
                 i.update();
             }
 
-            float tempOld = mapScroll.X;
-            if (tempLevelIcon == null) tempLevelIcon = currentLevelIcon;
+            float oldScrollX = mapScroll.X;
+            if (waypointLevelIcon == null) waypointLevelIcon = currentLevelIcon;
             while (TouchPanel.IsGestureAvailable) {
                 GestureSample gesture = TouchPanel.ReadGesture();
                 switch (gesture.GestureType) {
@@ -671,7 +671,7 @@ namespace MUAdv.screens {
                         if (nearestIcon != null) {
                             // The hero walks from its current selection, so the old icon becomes
                             // the starting waypoint.
-                            tempLevelIcon = currentLevelIcon;
+                            waypointLevelIcon = currentLevelIcon;
                             this.currentLevelIcon = nearestIcon;
                             this.currentLevelIcon.jump();
                             
@@ -694,22 +694,22 @@ namespace MUAdv.screens {
             mapScroll.X = MathHelper.Clamp(mapScroll.X, -480, 0);
             // The old scroll is clamped the same way as the new one, so a clamped drag produces no
             // cloud or minion movement.
-            tempOld = MathHelper.Clamp(tempOld, -480, 0);
+            oldScrollX = MathHelper.Clamp(oldScrollX, -480, 0);
             for (int i = 0; i < clouds.Count; i++) {
-                if (tempOld != mapScroll.X) {
+                if (oldScrollX != mapScroll.X) {
                     float movementRadius = 0;
                     float movementSpeed = 0;
                     // Clouds move 1 to 2 times as far as the scroll, depending on speed. A
                     // 10-pixel scroll moves a cloud with speed 0.5 by 15 pixels, giving parallax.
-                    movementRadius = (tempOld - mapScroll.X) * 2;
-                    movementSpeed = cloundSpeed[i];
+                    movementRadius = (oldScrollX - mapScroll.X) * 2;
+                    movementSpeed = cloudsSpeed[i];
                     clouds[i].move(-new Vector2((movementRadius / 2 + movementRadius / 2 * movementSpeed), 0));
                 }
             }
 
             for (int i = 0; i < miniMinions.Count; i++) {
-                this.miniMinionsCenter[i]-=(tempOld-mapScroll.X);
-                miniMinions[i].move(-new Vector2(tempOld - mapScroll.X, 0));
+                this.miniMinionsCenter[i]-=(oldScrollX-mapScroll.X);
+                miniMinions[i].move(-new Vector2(oldScrollX - mapScroll.X, 0));
             }
 
             int counter = 0;
@@ -725,17 +725,17 @@ namespace MUAdv.screens {
             
             heroMap.update(gameTime);
             this.mapScrollSpeed.X /= 1.05f;
-            if (tempLevelIcon != null) {
+            if (waypointLevelIcon != null) {
                 // The hero closes 1/10 of the gap each frame until it is within 10 pixels, then
                 // steps one icon along the chain toward the selection, comparing by ID.
-                if ((heroMapPosition - tempLevelIcon.getRealPosition()).Length() > 10) {
-                    heroMapPosition -= (heroMapPosition - tempLevelIcon.getRealPosition()) / 10;
+                if ((heroMapPosition - waypointLevelIcon.getRealPosition()).Length() > 10) {
+                    heroMapPosition -= (heroMapPosition - waypointLevelIcon.getRealPosition()) / 10;
                 } else {
-                    if (currentLevelIcon.getID() != tempLevelIcon.getID()) {
-                        if (currentLevelIcon.getID() > tempLevelIcon.getID()) {
-                            tempLevelIcon = tempLevelIcon.getNext();
+                    if (currentLevelIcon.getID() != waypointLevelIcon.getID()) {
+                        if (currentLevelIcon.getID() > waypointLevelIcon.getID()) {
+                            waypointLevelIcon = waypointLevelIcon.getNext();
                         } else {
-                            tempLevelIcon = tempLevelIcon.getPrevious();
+                            waypointLevelIcon = waypointLevelIcon.getPrevious();
                         }
                     }
                 }

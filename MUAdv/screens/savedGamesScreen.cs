@@ -107,14 +107,14 @@ namespace MUAdv.screens
 
             this.chooseGameUI = new UI();
 
-            Texture2D temp = this.content.Load<Texture2D>("buttons/select");
+            Texture2D buttonTexture = this.content.Load<Texture2D>("buttons/select");
             // The second vector places the button horizontally centred on x = 240 and one button
             // height above the top edge.
-            this.chooseGameUI.addControl("select", new UIbutton(new Vector2(175, 500), new Vector2(240 - temp.Width / 2f, - temp.Height), temp, temp, Color.White, 1.0f, Vector2.One));
+            this.chooseGameUI.addControl("select", new UIbutton(new Vector2(175, 500), new Vector2(240 - buttonTexture.Width / 2f, - buttonTexture.Height), buttonTexture, buttonTexture, Color.White, 1.0f, Vector2.One));
             (this.chooseGameUI.getControl("select") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
 
-            temp = this.content.Load<Texture2D>("buttons/delete");
-            this.chooseGameUI.addControl("delete", new UIbutton(new Vector2(360, 54), temp, temp, Color.White, 1.0f, Vector2.One));
+            buttonTexture = this.content.Load<Texture2D>("buttons/delete");
+            this.chooseGameUI.addControl("delete", new UIbutton(new Vector2(360, 54), buttonTexture, buttonTexture, Color.White, 1.0f, Vector2.One));
             (this.chooseGameUI.getControl("delete") as UIbutton).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
             this.chooseGameUI.getControl("delete").Clicked += this.deleteGame;
             // Each time the screen is entered the slot info is read again, so stats reflect saves
@@ -415,8 +415,8 @@ namespace MUAdv.screens
                     {
                         for (int j = 0; j < 10; j++)
                         {
-                            RenderTarget2D temp = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 60, 80);
-                            MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(temp);
+                            RenderTarget2D piece = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 60, 80);
+                            MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(piece);
 
                             this.currentManager.getSpriteBatch().Begin(SpriteSortMode.Deferred, null, null, null, null, null, MonsterUpAdventures.globalTransformation);
                             // Tile (i, j) copies the 60x80 region at x = i*60, y = j*80; tiles are
@@ -425,7 +425,7 @@ namespace MUAdv.screens
                             this.currentManager.getSpriteBatch().End();
                             MonsterUpAdventures.graphics.GraphicsDevice.SetRenderTarget(null);
 
-                            this.renderedMapPieces.Add(temp);
+                            this.renderedMapPieces.Add(piece);
                         }
                     }
                 }
