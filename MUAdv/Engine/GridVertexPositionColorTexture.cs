@@ -27,12 +27,11 @@ namespace Engine
 			for (int x=0; x<Width+1; x++)
 				for (int y=0; y<Height+1; y++) {
 					int index = y*(Width+1) + x;
-					var v = new VertexPositionColorTexture {
+					Vertices[index] = new VertexPositionColorTexture {
 						Position = new Vector3(new Vector2(x, y) * CellSize, 0),
 						Color = Color.White,
 						TextureCoordinate = GetDefaultUV(index)
 					};
-					Vertices[index] = v;
 				}
 
 			//build indices

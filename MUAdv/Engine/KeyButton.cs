@@ -30,11 +30,8 @@ namespace Engine
 			sb = newSb;
 			alpha = newAlpha;
 			tempAlpha = alpha;
-			RenderTarget2D retVal;
-			PresentationParameters pp = device.PresentationParameters;
-			retVal = new RenderTarget2D(device, newKeyArea.Width, newKeyArea.Height, false, device.DisplayMode.Format,DepthFormat.Depth24);
-			Color[] colors = new Color[newKeyArea.Width * newKeyArea.Height];
-			device.SetRenderTarget(retVal);
+			RenderTarget2D keyTarget = new RenderTarget2D(device, newKeyArea.Width, newKeyArea.Height, false, device.DisplayMode.Format,DepthFormat.Depth24);
+			device.SetRenderTarget(keyTarget);
 			sb.Begin(SpriteSortMode.Deferred, null, null, null, null, null, MUAdv.MonsterUpAdventures.globalTransformation);
 			device.Clear (Color.Black * 0.5f);
 			if (keyBackground != null) {
@@ -45,7 +42,7 @@ namespace Engine
 			// Restores the back buffer. Leaving the key texture bound would send later drawing
 			// into it.
 			device.SetRenderTarget(null);
-			this.keyTex = retVal;
+			this.keyTex = keyTarget;
 		}
 
 		public void Draw(Vector2 offset) {

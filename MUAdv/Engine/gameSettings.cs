@@ -31,12 +31,11 @@ namespace Engine
 
 
         /// <summary>
-        /// Only checks presence. The editor opened here is never committed.
+        /// Only checks presence.
         /// </summary>
         public static bool keyExists(string Key, Activity act)
         {
             ISharedPreferences prefs = act.GetPreferences(FileCreationMode.Private);
-            ISharedPreferencesEditor prefEditor = prefs.Edit();
 
             return prefs.Contains(Key);
         }
@@ -50,42 +49,30 @@ namespace Engine
         /// </summary>
         public static string GetValueOrDefault<T>(string Key, string defaultValue, Activity act)
         {
-            string returnValue;
             ISharedPreferences prefs = act.GetPreferences(FileCreationMode.Private);
 
-            returnValue = prefs.GetString(Key, defaultValue);
-
-            return returnValue;
+            return prefs.GetString(Key, defaultValue);
         }
 
         public static bool GetValueOrDefault<T>(string Key, bool defaultValue, Activity act)
         {
-            bool returnValue;
             ISharedPreferences prefs = act.GetPreferences(FileCreationMode.Private);
 
-            returnValue = prefs.GetBoolean(Key, defaultValue);
-
-            return returnValue;
+            return prefs.GetBoolean(Key, defaultValue);
         }
 
         public static int GetValueOrDefault<T>(string Key, int defaultValue, Activity act)
         {
-            int returnValue;
             ISharedPreferences prefs = act.GetPreferences(FileCreationMode.Private);
 
-            returnValue = prefs.GetInt(Key, defaultValue);
-
-            return returnValue;
+            return prefs.GetInt(Key, defaultValue);
         }
 
         public static float GetValueOrDefault<T>(string Key, float defaultValue, Activity act)
         {
-            float returnValue;
             ISharedPreferences prefs = act.GetPreferences(FileCreationMode.Private);
 
-            returnValue = prefs.GetFloat(Key, defaultValue);
-
-            return returnValue;
+            return prefs.GetFloat(Key, defaultValue);
         }
 
 

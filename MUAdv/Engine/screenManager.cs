@@ -150,8 +150,7 @@ namespace Engine
 
         //Switches to a specified screen
         public bool switchToScreen (string screenName, bool removeCurrentScreen = false, bool drawTransition = true) {
-            int oldScreen;
-            oldScreen = currentScreen;
+            int oldScreen = currentScreen;
 
             //Sets up transition effects
             if(currentScreen > -1) {
@@ -251,7 +250,7 @@ namespace Engine
                     // Advances about 0.05 per 35 ms frame, so a transition from 0.01 takes roughly
                     // 20 such frames. Milliseconds is only the milliseconds component of the
                     // elapsed time.
-                    lastScreenTimer += 0.05f * ((float)gameTime.ElapsedGameTime.Milliseconds / 35f);
+                    lastScreenTimer += 0.05f * (gameTime.ElapsedGameTime.Milliseconds / 35f);
 
                     if (lastScreenTimer > 0.99f)
                     {

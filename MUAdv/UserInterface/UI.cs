@@ -1385,8 +1385,7 @@ namespace UserInterface
 							if (topScreen) {
 								// Moves by (scrollY - boxHeight) / iSteps. From 0 this is
 								// negative, so the banner rises until it is fully off the top.
-								float dir = (scrollY - boxHeight);
-								scrollY += ((dir) / (iSteps));
+								scrollY += (scrollY - boxHeight) / iSteps;
 								if (scrollY <= -boxHeight + 0.01f) {
 									done = true;            
 								}

@@ -147,8 +147,7 @@ namespace MUAdv.screens
             // A new how-to-play screen is built on every tap and registered before switching to it
             // by name. The name passed to switchToScreen must match the screenName that screen
             // sets.
-            screen tmp = new howToPlayScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(tmp);
+            currentManager.addScreen(new howToPlayScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("howtoplay", true);
         }
         #endregion
@@ -182,8 +181,7 @@ namespace MUAdv.screens
             MonsterUpAdventuresActivity.enableAds();
             currentManager.setScreenEffect(screenManager.transition.moveRight);
             // Back builds a new main menu each time instead of returning to an existing instance.
-            screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(tmp);
+            currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("mainMenu", true);
         }
     }

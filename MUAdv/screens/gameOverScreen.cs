@@ -34,8 +34,7 @@ namespace MUAdv.screens
 
         public override void handleBackButton()
         {
-            screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(tmp);
+            currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("mainMenu", true);
             playInGameMusic();
         }
@@ -170,8 +169,7 @@ namespace MUAdv.screens
                             if (theendalpha > 2.0f)
                             {
                                 currentManager.setScreenEffect(screenManager.transition.fade);
-                                screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                                currentManager.addScreen(tmp);
+                                currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                                 currentManager.switchToScreen("mainMenu", true);
                                 playInGameMusic();
                             }
@@ -181,8 +179,7 @@ namespace MUAdv.screens
                     {
                         // end of the screen state. switch screens
                         currentManager.setScreenEffect(screenManager.transition.fade);
-                        screen tmp = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                        currentManager.addScreen(tmp);
+                        currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                         currentManager.switchToScreen("mainMenu", true);
                         playInGameMusic();
                     }

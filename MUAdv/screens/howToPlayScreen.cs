@@ -35,8 +35,7 @@ namespace MUAdv.screens
         public override void handleBackButton()
         {
             currentManager.setScreenEffect(screenManager.transition.moveRight);
-            screen tmp = new aboutScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(tmp);
+            currentManager.addScreen(new aboutScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("about", true);
         }
     }

@@ -513,8 +513,7 @@ internal class mainGameScreen : screen
         }
 
 
-        Texture2D quit2 = content.Load<Texture2D>("buttons/quit");
-        gameOverUI.addControl("quit", new UI.UIbutton(new Vector2(120f - (float)quit2.Width / 2f, 650), new Vector2(120f - (float)quit2.Width / 2f, 900), quit2, quit2, Color.White, 1f, 1f));
+        gameOverUI.addControl("quit", new UI.UIbutton(new Vector2(120f - (float)quit.Width / 2f, 650), new Vector2(120f - (float)quit.Width / 2f, 900), quit, quit, Color.White, 1f, 1f));
         gameOverUI.getControl("quit").Clicked += quitClicked;
         ((gameOverUI.getControl("quit") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gameOverUI.getControl("quit") as UI.UIbutton)).setPushEffect(0f);
@@ -661,8 +660,7 @@ internal class mainGameScreen : screen
         removeParticleSystems();
         MonsterUpAdventures.accelSensor.CurrentValueChanged -= AccelerometerReadingChanged;
         currentManager.removeScreen("restartScreen"); // the previous restart's screen, done
-        screen newscreen = new restartScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-        currentManager.addScreen(newscreen);
+        currentManager.addScreen(new restartScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
         ((restartScreen)currentManager.getScreen("restartScreen")).setLevel(currentLevelID);
         ((restartScreen)currentManager.getScreen("restartScreen")).setHeroID(heroID);
         ((restartScreen)currentManager.getScreen("restartScreen")).setLevelName(levelName);
@@ -736,8 +734,7 @@ internal class mainGameScreen : screen
             {
                 for (int i = 0; i < 100; i++)
                 {
-                    platform mpl = new platform(platformType.normal, new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -i * totalNormalPlatforms + 200), ref normalPlatform);
-                    platforms.Add(mpl);
+                    platforms.Add(new platform(platformType.normal, new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -i * totalNormalPlatforms + 200), ref normalPlatform));
                 }
                 for (int i = 0; i < 50; i++)
                 {
@@ -758,8 +755,7 @@ internal class mainGameScreen : screen
                                     break;
                                 }
                         }
-                        platform highjump = new platform(platformType.highJump, pos_hj, ref springSmallPlatform);
-                        platforms.Add(highjump);
+                        platforms.Add(new platform(platformType.highJump, pos_hj, ref springSmallPlatform));
                     }
                 }
                 for (int i = 0; i < 50; i++)
@@ -781,8 +777,7 @@ internal class mainGameScreen : screen
                                     break;
                                 }
                         }
-                        platform highjump = new platform(platformType.higherJump, pos_hj, ref springLargePlatform);
-                        platforms.Add(highjump);
+                        platforms.Add(new platform(platformType.higherJump, pos_hj, ref springLargePlatform));
                     }
                 }
                 for (int i = 0; i < 50; i++)
@@ -804,8 +799,7 @@ internal class mainGameScreen : screen
                                     break;
                                 }
                         }
-                        platform breakable = new platform(platformType.breakable, pos_hj, ref breakablePlatform);
-                        platforms.Add(breakable);
+                        platforms.Add(new platform(platformType.breakable, pos_hj, ref breakablePlatform));
                     }
                 }
             }
@@ -2343,15 +2337,13 @@ internal class mainGameScreen : screen
         if (!multiplayer) {
             MonsterUpAdventuresActivity.disableAds();
             if (!goToShop) {
-                screen newscreen = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                currentManager.addScreen(newscreen);
+                currentManager.addScreen(new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 currentManager.switchToScreen("mapScreen", true);
                 ((mapScreen)currentManager.getScreen("mapScreen")).goToLevel(levelName);
                 ((mapScreen)currentManager.getScreen("mapScreen")).setHeroId(heroID);
                 ((mapScreen)currentManager.getScreen("mapScreen")).init(false);
             } else {
-                screen newscreen = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                currentManager.addScreen(newscreen);
+                currentManager.addScreen(new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 currentManager.switchToScreen("mapScreen", true);
                 ((mapScreen)currentManager.getScreen("mapScreen")).goToLevel("shop");
                 ((mapScreen)currentManager.getScreen("mapScreen")).setHeroId(heroID);
@@ -2366,8 +2358,7 @@ internal class mainGameScreen : screen
             currentManager.removeScreen(screenName);
         } else {
             multiplayer = false;
-            screen newscreen = new savedGamesScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(newscreen);
+            currentManager.addScreen(new savedGamesScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("savedGames", true);
         }
     }
@@ -2574,8 +2565,7 @@ internal class mainGameScreen : screen
             if (outcomeTimer == 130) {
                 if (currentLevelID == 20 && finalOutcome == gameOutcome.passed)
                 {
-                    screen newscreen = new gameOverScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                    currentManager.addScreen(newscreen);
+                    currentManager.addScreen(new gameOverScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                     currentManager.switchToScreen("gameover", true);
                     currentManager.removeScreen(screenName);
                 }

@@ -73,8 +73,7 @@ namespace MUAdv.screens {
             MonsterUpAdventuresActivity.enableAds();
             TouchPanel.EnabledGestures = GestureType.None;
             currentManager.setScreenEffect(screenManager.transition.fade);
-            screen temp = new savedGamesScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(temp);
+            currentManager.addScreen(new savedGamesScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             currentManager.switchToScreen("savedGames", true);
 
         }
@@ -381,8 +380,7 @@ namespace MUAdv.screens {
             this.currentManager.setScreenEffect(screenManager.transition.fade);
             // ID 0 is the shop; any other ID starts that stage.
             if (currentLevelIcon.getID() > 0) { //go to level
-                screen temp = new mainGameScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                currentManager.addScreen(temp);
+                currentManager.addScreen(new mainGameScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 this.currentManager.switchToScreen("gameScreen", true);
                 (currentManager.getScreen("gameScreen") as mainGameScreen).setMultiplayer(false);
                 (currentManager.getScreen("gameScreen") as mainGameScreen).setLevel(currentLevelIcon.getID());
@@ -397,8 +395,7 @@ namespace MUAdv.screens {
                 }
             } else { //go to shop
                 TouchPanel.EnabledGestures = GestureType.None;
-                screen temp = new shopScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                currentManager.addScreen(temp);
+                currentManager.addScreen(new shopScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 // The shop is switched in with false, unlike the stage and saved-games switches,
                 // which use true.
                 this.currentManager.switchToScreen("shop", false);

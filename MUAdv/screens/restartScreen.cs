@@ -77,8 +77,7 @@ namespace MUAdv.screens
             // zero and never match again.
             if(this.timer == 0)
             {
-                screen ms = new mainGameScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                this.currentManager.addScreen(ms);
+                this.currentManager.addScreen(new mainGameScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
 
                 this.currentManager.switchToScreen("gameScreen", drawTransition: true);
                 (this.currentManager.getScreen("gameScreen") as mainGameScreen).setMultiplayer(false);

@@ -299,8 +299,7 @@ namespace MUAdv.screens
                 MonsterUpAdventures.totalDiamonds = gameSettings.GetValueOrDefault<int>("game" + selectedGame + "totalDiamonds", 0, Game.Activity);
                 MonsterUpAdventures.totalRubins = gameSettings.GetValueOrDefault<int>("game" + selectedGame + "totalRubins", 0, Game.Activity);
 
-                screen ms = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                this.currentManager.addScreen(ms);
+                this.currentManager.addScreen(new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 this.currentManager.switchToScreen("mapScreen", true, drawTransition: true);
                 (this.currentManager.getScreen("mapScreen") as mapScreen).unlockLevels(gameSettings.GetValueOrDefault<int>("game" + selectedGame + "LevelsUnlocked", 1, Game.Activity));
 
@@ -313,8 +312,7 @@ namespace MUAdv.screens
 
                 MonsterUpAdventures.totalDiamonds = 0;
                 MonsterUpAdventures.totalRubins = 0;
-                screen se = new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-                this.currentManager.addScreen(se);
+                this.currentManager.addScreen(new mapScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
                 (this.currentManager.getScreen("mapScreen") as mapScreen).setHeroId(1);
                 this.currentManager.switchToScreen("mapScreen", true, drawTransition: true);
             }
@@ -349,8 +347,7 @@ namespace MUAdv.screens
         public override void handleBackButton()
         {
             this.currentManager.setScreenEffect(screenManager.transition.moveRight);
-            screen ms = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            this.currentManager.addScreen(ms);
+            this.currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             this.currentManager.switchToScreen("mainMenu", true, drawTransition: true);
         }
 
@@ -480,7 +477,6 @@ namespace MUAdv.screens
 
         public override void update(GameTime gameTime)
         {
-            UserInterface.UI.carouselCard cc = (this.chooseGameUI.getControl("selectGame") as UICarousel).getSelectedCard();
             this.chooseGameUI.update();
             (this.chooseGameUI.getControl("selectGame") as UICarousel).update();
             base.update(gameTime);

@@ -36,8 +36,7 @@ namespace MUAdv.screens
             currentManager.setScreenEffect(screenManager.transition.moveRight);
             // A fresh main menu screen is built on every back press rather than reusing an earlier
             // one.
-            screen mainMenu = new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm);
-            currentManager.addScreen(mainMenu);
+            currentManager.addScreen(new mainMenuScreen(ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.cm));
             // The name passed here must match the screenName the main menu screen sets for itself,
             // or the switch has no target.
             currentManager.switchToScreen("mainMenu", true);
