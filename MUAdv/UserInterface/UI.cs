@@ -169,8 +169,8 @@ namespace UserInterface
 				texture = newTexture;
 				alpha = newAlpha;
 				targetAlpha = alpha;
-				originalColor = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B);
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * alpha;
+				originalColor = new Color (newColor.R, newColor.G, newColor.B);
+				color = new Color (newColor.R, newColor.G, newColor.B) * alpha;
 				scale = newScale;
 				startScale = newScale;
 				initRects ();
@@ -184,8 +184,8 @@ namespace UserInterface
 				texture = newTexture;
 				alpha = newAlpha;
 				targetAlpha = alpha;
-				originalColor = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B);
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * alpha;
+				originalColor = new Color (newColor.R, newColor.G, newColor.B);
+				color = new Color (newColor.R, newColor.G, newColor.B) * alpha;
 				scale = new Vector2 (newScale);
 				startScale = new Vector2 (newScale);
 				initRects ();
@@ -198,8 +198,8 @@ namespace UserInterface
 				texture = newTexture;
 				alpha = newAlpha;
 				targetAlpha = alpha;
-				originalColor = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B);
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * alpha;
+				originalColor = new Color (newColor.R, newColor.G, newColor.B);
+				color = new Color (newColor.R, newColor.G, newColor.B) * alpha;
 				scale = newScale;
 				startScale = newScale;
 				initRects ();
@@ -213,8 +213,8 @@ namespace UserInterface
 				texture = newTexture;
 				alpha = newAlpha;
 				targetAlpha = alpha;
-				originalColor = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B);
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * alpha;
+				originalColor = new Color (newColor.R, newColor.G, newColor.B);
+				color = new Color (newColor.R, newColor.G, newColor.B) * alpha;
 				scale = new Vector2 (newScale);
 				startScale = new Vector2 (newScale);
 				initRects ();
@@ -356,7 +356,7 @@ namespace UserInterface
 				targetAlpha = newA;
 				// Only targetAlpha changes here. The visible alpha catches up gradually in update,
 				// and this colour is rebuilt from the current alpha, not the new one.
-				color = new Color ((int)originalColor.R, (int)originalColor.G, (int)originalColor.B) * alpha;
+				color = new Color (originalColor.R, originalColor.G, originalColor.B) * alpha;
 			}
 
 			public void setTexture (Texture2D newTex)
@@ -410,7 +410,7 @@ namespace UserInterface
 						// gives 0.9, then 0.81, and so on. It approaches the target but may never
 						// equal it exactly, so this branch keeps running.
 						alpha -= (alpha - targetAlpha) / 10;
-						color = new Color ((int)originalColor.R, (int)originalColor.G, (int)originalColor.B) * alpha;
+						color = new Color (originalColor.R, originalColor.G, originalColor.B) * alpha;
 					}
             
 					// Spring step toward endPosition. With springPower 0.2 and tractionPower 0.2,
@@ -538,9 +538,9 @@ namespace UserInterface
 				backTexture = backTex;
 				stickTexture = stickTex;
 				this.scale = newScale;
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * newAlpha;
-				baseCenter = new Vector2 ((float)(backTexture.Width / 2), (float)(backTexture.Height / 2)) * scale;
-				stickCenter = new Vector2 ((float)(stickTexture.Width / 2), (float)(stickTexture.Height / 2)) * scale;
+				color = new Color (newColor.R, newColor.G, newColor.B) * newAlpha;
+				baseCenter = new Vector2 (backTexture.Width / 2, backTexture.Height / 2) * scale;
+				stickCenter = new Vector2 (stickTexture.Width / 2, stickTexture.Height / 2) * scale;
 				stickRect = new Rectangle (0, 0, stickTexture.Width, stickTexture.Height);
 				// Radius is the average of the half width and half height, in integer arithmetic
 				// before scaling. For a 100 by 80 texture at scale 1: (50 + 40) / 2 = 45.
@@ -815,7 +815,7 @@ namespace UserInterface
 			public carouselCard getCard (int i)
 			{
 				// The index must lie in 0 to Count - 1. Anything outside that range returns null.
-				if (i >= 0 && i < (from e in this.cards select e).Count ()) {
+				if (i >= 0 && i < cards.Count) {
 					return cards [i];
 				} else {
 					return null;
@@ -1133,7 +1133,7 @@ namespace UserInterface
 						case drawMethod.method5:
 							// The width shrinks with the cube of scale and the height with the
 							// sixth power, both clamped to at least 0.1.
-							spritebatch.Draw (texCard, new Vector2 (horizontalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, new Vector2 (MathHelper.Clamp ((float)Math.Pow ((double)scale, 3d), 0.1f, 1f), MathHelper.Clamp ((float)Math.Pow ((double)scale, 6d), 0.1f, 1f)), SpriteEffects.None, 1f);
+							spritebatch.Draw (texCard, new Vector2 (horizontalOffset, 0) + position + (cardOrigin), cardRect, Color.White, 0f, cardOrigin, new Vector2 (MathHelper.Clamp ((float)Math.Pow (scale, 3d), 0.1f, 1f), MathHelper.Clamp ((float)Math.Pow (scale, 6d), 0.1f, 1f)), SpriteEffects.None, 1f);
 							break;
 						case drawMethod.method6:
 							// Smaller cards are raised by up to 50 units, in proportion to how
@@ -1327,7 +1327,7 @@ namespace UserInterface
 				if (selectedFont != null && text != null) {
 					// The font scale is size / 4, so size 4 draws at native size. The X position
 					// is centred on the scaled width, but the Y offset uses the unscaled height.
-					sba.DrawString (selectedFont, text, new Vector2 (screenWidth / 2 - ((selectedFont.MeasureString (text).X * size / 4) / 2), posY - selectedFont.MeasureString (text).Y / 2), clr, 0, Vector2.Zero, (float)(size / 4), SpriteEffects.None, 0f);
+					sba.DrawString (selectedFont, text, new Vector2 (screenWidth / 2 - ((selectedFont.MeasureString (text).X * size / 4) / 2), posY - selectedFont.MeasureString (text).Y / 2), clr, 0, Vector2.Zero, size / 4, SpriteEffects.None, 0f);
 				}
 			}
 
@@ -1847,9 +1847,9 @@ namespace UserInterface
 				backTexture = backTex;
 				stickTexture = stickTex;
 				this.scale = newScale;
-				color = new Color ((int)newColor.R, (int)newColor.G, (int)newColor.B) * newAlpha;
-				baseCenter = new Vector2 ((float)(backTexture.Width / 2), (float)(backTexture.Height / 2)) * scale;
-				stickCenter = new Vector2 ((float)(stickTexture.Width / 2), (float)(stickTexture.Height / 2)) * scale;
+				color = new Color (newColor.R, newColor.G, newColor.B) * newAlpha;
+				baseCenter = new Vector2 (backTexture.Width / 2, backTexture.Height / 2) * scale;
+				stickCenter = new Vector2 (stickTexture.Width / 2, stickTexture.Height / 2) * scale;
 				stickRect = new Rectangle (0, 0, stickTexture.Width, stickTexture.Height);
 				maxRadius = ((backTexture.Width / 2 + backTexture.Height / 2) / 2) * scale;
 				this.stickPosition = new Vector2 (newPosition.X + baseCenter.X - stickCenter.X, newPosition.Y + baseCenter.Y - stickCenter.Y);

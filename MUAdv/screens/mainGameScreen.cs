@@ -492,7 +492,7 @@ internal class mainGameScreen : screen
         gameOverUI = new UI();
 
         Texture2D quit = content.Load<Texture2D>("buttons/quit");
-        gamePauseUI.addControl("quit", new UI.UIbutton(new Vector2(120f - (float)quit.Width / 2f, 650), new Vector2(120f - (float)quit.Width / 2f, 900), quit, quit, Color.White, 1f, 1f));
+        gamePauseUI.addControl("quit", new UI.UIbutton(new Vector2(120f - quit.Width / 2f, 650), new Vector2(120f - quit.Width / 2f, 900), quit, quit, Color.White, 1f, 1f));
         gamePauseUI.getControl("quit").Clicked += quitClicked;
         ((gamePauseUI.getControl("quit") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gamePauseUI.getControl("quit") as UI.UIbutton)).setPushEffect(0f);
@@ -507,23 +507,23 @@ internal class mainGameScreen : screen
         Texture2D buy = content.Load<Texture2D>("buttons/buy");
         if (General._isStoreEnabled)
         {
-            gameOverUI.addControl("buy", new UI.UIbutton(new Vector2(350 - (float)buy.Width / 2f, 450), new Vector2(178, -buy.Height), buy, buy, Color.White, 1f, Vector2.One));
+            gameOverUI.addControl("buy", new UI.UIbutton(new Vector2(350 - buy.Width / 2f, 450), new Vector2(178, -buy.Height), buy, buy, Color.White, 1f, Vector2.One));
             ((gameOverUI.getControl("buy") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
             gameOverUI.getControl("buy").Clicked += goToShop;
         }
 
 
-        gameOverUI.addControl("quit", new UI.UIbutton(new Vector2(120f - (float)quit.Width / 2f, 650), new Vector2(120f - (float)quit.Width / 2f, 900), quit, quit, Color.White, 1f, 1f));
+        gameOverUI.addControl("quit", new UI.UIbutton(new Vector2(120f - quit.Width / 2f, 650), new Vector2(120f - quit.Width / 2f, 900), quit, quit, Color.White, 1f, 1f));
         gameOverUI.getControl("quit").Clicked += quitClicked;
         ((gameOverUI.getControl("quit") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gameOverUI.getControl("quit") as UI.UIbutton)).setPushEffect(0f);
 
         Texture2D restart = content.Load<Texture2D>("buttons/restart");
-        gamePauseUI.addControl("restart", new UI.UIbutton(new Vector2(360f - (float)restart.Width / 2f, 650), new Vector2(360f - (float)restart.Width / 2f, 900), restart, restart, Color.White, 1f, 1f));
+        gamePauseUI.addControl("restart", new UI.UIbutton(new Vector2(360f - restart.Width / 2f, 650), new Vector2(360f - restart.Width / 2f, 900), restart, restart, Color.White, 1f, 1f));
         gamePauseUI.getControl("restart").Clicked += restartClicked;
         ((gamePauseUI.getControl("restart") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gamePauseUI.getControl("restart") as UI.UIbutton)).setPushEffect(0f);
-        gameOverUI.addControl("restart", new UI.UIbutton(new Vector2(360f - (float)restart.Width / 2f, 650), new Vector2(360f - (float)restart.Width / 2f, 900), restart, restart, Color.White, 1f, 1f));
+        gameOverUI.addControl("restart", new UI.UIbutton(new Vector2(360f - restart.Width / 2f, 650), new Vector2(360f - restart.Width / 2f, 900), restart, restart, Color.White, 1f, 1f));
         gameOverUI.getControl("restart").Clicked += restartClicked;
         ((gameOverUI.getControl("restart") as UI.UIbutton)).setSoundEffect(ref MonsterUpAdventures.buttonClickSfx);
         ((gameOverUI.getControl("restart") as UI.UIbutton)).setPushEffect(0f);
@@ -974,7 +974,7 @@ internal class mainGameScreen : screen
         mustSync = true;
         // The pass check and the progress bar both measure against this count, so it must be taken
         // after generation.
-        totalPlatforms = platforms.Count();
+        totalPlatforms = platforms.Count;
         currentPlatforms = totalPlatforms;
         oldPercentage = 0f;
         rubinsLost = 0;
@@ -1213,9 +1213,9 @@ internal class mainGameScreen : screen
 
         // The scroll position eases by a tenth of the gap toward the fraction of platforms
         // remaining. In multiplayer it waits for sync.
-        if (currentPlatforms > 0 && ((float)currentPlatforms / (float)totalPlatforms) != scrollProgress)
+        if (currentPlatforms > 0 && ((float)currentPlatforms / totalPlatforms) != scrollProgress)
             if (!multiplayer || (multiplayer && sync))
-                scrollProgress = scrollProgress - ((scrollProgress - ((float)currentPlatforms / (float)totalPlatforms)) / 10f);
+                scrollProgress = scrollProgress - ((scrollProgress - ((float)currentPlatforms / totalPlatforms)) / 10f);
 
         // With the field or flame effect, the background is first drawn into a render target so it
         // can be distorted.
@@ -1499,7 +1499,7 @@ internal class mainGameScreen : screen
     private void drawPause() {
         MonsterUpAdventures.spriteBatch.Draw(info, Vector2.Zero, Color.White * 0.75f);
         MonsterUpAdventures.spriteBatch.Draw(pausedT, new Vector2(50, 100), Color.White);
-        float percentage = (1 - ((float)currentPlatforms / (float)totalPlatforms)) * 100f;
+        float percentage = (1 - ((float)currentPlatforms / totalPlatforms)) * 100f;
         (gamePauseUI.getControl("levelprogress") as UI.UIprogressBar).setProgress((int)percentage);
         (gamePauseUI.getControl("levelprogress") as UI.UIprogressBar).setVisible(!minionLair);
         MonsterUpAdventures.spriteBatch.Draw(diamond, new Vector2(100, 220), new Rectangle(0, 0, diamond.Width / 8, diamond.Height), Color.White);
@@ -1512,8 +1512,8 @@ internal class mainGameScreen : screen
 
     private void drawProgress() {
         Vector2 oldPosition = heroSprite.getPosition();
-        currentPlatforms = platforms.Count();
-        float percentage = (float)currentPlatforms / (float)totalPlatforms;
+        currentPlatforms = platforms.Count;
+        float percentage = (float)currentPlatforms / totalPlatforms;
 
         if (minionLair == false)  {
             // The level is passed when only 2 platforms remain, that is, all generated platforms
@@ -1650,7 +1650,7 @@ internal class mainGameScreen : screen
         }
         // Touches are sampled after the UI update, so controls see the previous frame's state.
         gameTC = TouchPanel.GetState();
-        currentPlatforms = platforms.Count();
+        currentPlatforms = platforms.Count;
     }
 
     private void updateSnow() {
@@ -1874,7 +1874,7 @@ internal class mainGameScreen : screen
                                 getJewelParticleSystem.AddParticles(heroPosition, Vector2.Zero);
                                 getJewelParticleSystem.AddParticles(heroPosition, Vector2.Zero);
                                 // Walked backwards because platforms are removed inside the loop.
-                                for (int i = platforms.Count() - 1; i >= 0; i--) {
+                                for (int i = platforms.Count - 1; i >= 0; i--) {
                                     platform aplatform = platforms[i];
                                     if (aplatform.getPlatformType() == platformType.deadly || aplatform.getPlatformType() == platformType.breakable) {
                                         float distance = (aplatform.getSprite().getPosition() - heroPosition).Length();
@@ -2027,7 +2027,7 @@ internal class mainGameScreen : screen
             }
         }
         // Walked backwards because bombs and collected jewels are removed inside the loop.
-        for (int i = jewels.Count() - 1; i >= 0; i--)
+        for (int i = jewels.Count - 1; i >= 0; i--)
         {
             jewel ajewel = jewels[i];
             if (minionLair)
@@ -2116,7 +2116,7 @@ internal class mainGameScreen : screen
                         // Frame index is tokens−1. The tokens sheet has 3 frames, matching at most
                         // 3 placed tokens.
                         tokensSprite.setFrame(tokensCollected - 1);
-                        if (MonsterUpAdventures.SFX && MonsterUpAdventures.SFX) 
+                        if (MonsterUpAdventures.SFX)
                             tokenSfx.Play();
                     }
                     else if (ajewel.getJewelType() == jewelType.bomb)
@@ -2151,7 +2151,7 @@ internal class mainGameScreen : screen
             if (heroVelocity.Y > 15f && !dead)
                 heroSprite.setCurrentAnimation("fall");
             // Platforms are walked backwards so that RemoveAt keeps the remaining indices valid.
-            for (int i = (platforms.Count() - 1); i >= 0; i--) {
+            for (int i = (platforms.Count - 1); i >= 0; i--) {
                 platform aplatform = platforms[i];
                 if (checkPlatform(aplatform)) {
                     platforms.RemoveAt(i);
@@ -2490,7 +2490,7 @@ internal class mainGameScreen : screen
                         float newAlpha = 1f - ((70 - outcomeTimer) / 10f);
                         if (newAlpha > 1)
                             newAlpha = 1;
-                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round((double)(newAlpha * diamondsScore)).ToString(), new Vector2(270, 228), Color.White * newAlpha);
+                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round(newAlpha * diamondsScore).ToString(), new Vector2(270, 228), Color.White * newAlpha);
                     }
                 }
 
@@ -2503,7 +2503,7 @@ internal class mainGameScreen : screen
                         float newAlpha = 1f - ((100 - outcomeTimer) / 20f);
                         if (newAlpha > 1)
                             newAlpha = 1;
-                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round((double)(newAlpha * rubinsScore)).ToString(), new Vector2(270, 278), Color.White * newAlpha);
+                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round(newAlpha * rubinsScore).ToString(), new Vector2(270, 278), Color.White * newAlpha);
                     }
                 }
                 if (outcomeTimer > 90) {
@@ -2515,7 +2515,7 @@ internal class mainGameScreen : screen
                         float newAlpha = 1f - ((110 - outcomeTimer) / 10f);
                         if (newAlpha > 1)
                             newAlpha = 1;
-                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round((double)(newAlpha * speedScore)).ToString(), new Vector2(270, 328), Color.White * newAlpha);
+                        MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round(newAlpha * speedScore).ToString(), new Vector2(270, 328), Color.White * newAlpha);
                     }
                 }
             } else {
@@ -2538,7 +2538,7 @@ internal class mainGameScreen : screen
             if (outcomeTimer > 110) {
                 float newAlpha = 1f - ((120 - outcomeTimer) / 10f);
                 if (newAlpha > 1) newAlpha = 1;
-                MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round((double)(newAlpha * finalScore)).ToString(), new Vector2(270, 400), Color.White * newAlpha);
+                MonsterUpAdventures.spriteBatch.DrawString(newFont_big, Math.Round(newAlpha * finalScore).ToString(), new Vector2(270, 400), Color.White * newAlpha);
             }
 
             if (outcomeTimer > 120) {
@@ -2748,7 +2748,7 @@ internal class mainGameScreen : screen
 
         // Walked backwards because items below 850 are removed. In dynamic mode, items leaving X
         // −40..520 wrap by 560 px.
-        for (int i = platforms.Count() - 1; i >= 0; i--) {
+        for (int i = platforms.Count - 1; i >= 0; i--) {
             platforms[i].getSprite().setPosition(platforms[i].getSprite().getPosition() + scrollVector);
             if (platforms[i].getSprite().getPosition().Y > 850f) {
                 platforms.RemoveAt(i);
@@ -2841,13 +2841,13 @@ internal class mainGameScreen : screen
                     } else if (strarr[3].Contains("start")) {
                         sync = true;
                         inGame = true;
-                        totalPlatforms = platforms.Count();
+                        totalPlatforms = platforms.Count;
                         scrollProgress = 1;
                         enemySprite = new Sprite(heroSprite.getTexture(), heroSprite.getPosition(), 20, 10, 2, 0.5f);
                     } else if (strarr[3].Contains("ready")) {
                         sync = true;
                         inGame = true;
-                        totalPlatforms = platforms.Count();
+                        totalPlatforms = platforms.Count;
                         scrollProgress = 1;
                         enemySprite = new Sprite(heroSprite.getTexture(), heroSprite.getPosition(), 20, 10, 2, 0.5f);
                     } else if (strarr[3].Contains("pause")) {
@@ -2871,7 +2871,7 @@ internal class mainGameScreen : screen
                         foreach (platform pl in platforms) {
                             Thread.Sleep(10);
                         }
-                        totalPlatforms = platforms.Count();
+                        totalPlatforms = platforms.Count;
                         scrollProgress = 1;
                     } else if (strarr[3].Contains("mynameis")) {
                         enemyName = strarr[4];

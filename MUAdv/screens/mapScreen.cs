@@ -417,7 +417,7 @@ namespace MUAdv.screens {
         }
 
         void initLevelChain() {
-            for (int i = 0; i < levels.Count(); i++) {
+            for (int i = 0; i < levels.Count; i++) {
                 if (i > 0) {
                     levels[i].setPrevious(levels[i - 1]);
                 }
@@ -630,7 +630,7 @@ namespace MUAdv.screens {
             // the tiles.
             if (loading) return;
 
-            handYoffset = (float)(15*Math.Cos((double)gameTime.TotalGameTime.TotalMilliseconds / 200));
+            handYoffset = (float)(15*Math.Cos(gameTime.TotalGameTime.TotalMilliseconds / 200));
 
             altCounter++;
             if (altCounter > 50) {

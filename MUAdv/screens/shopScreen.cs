@@ -487,8 +487,8 @@ namespace MUAdv.screens
             {
                 xOffset = 120f;
             }
-            currentManager.getSpriteBatch().Draw(diamond, new Vector2(190 + xOffset, 550), new Rectangle(0, 0, (int)((float)diamond.Width / 8f), diamond.Height), Color.White);
-            currentManager.getSpriteBatch().Draw(rubin, new Vector2(190 + xOffset, 600), new Rectangle(0, 0, (int)((float)rubin.Width / 8f), rubin.Height), Color.White);
+            currentManager.getSpriteBatch().Draw(diamond, new Vector2(190 + xOffset, 550), new Rectangle(0, 0, (int)(diamond.Width / 8f), diamond.Height), Color.White);
+            currentManager.getSpriteBatch().Draw(rubin, new Vector2(190 + xOffset, 600), new Rectangle(0, 0, (int)(rubin.Width / 8f), rubin.Height), Color.White);
             currentManager.getSpriteBatch().DrawString(MonsterUpAdventures.spriteFont, MonsterUpAdventures.totalDiamonds.ToString(), new Vector2(249 + xOffset, 564), Color.Black);
             currentManager.getSpriteBatch().DrawString(MonsterUpAdventures.spriteFont, MonsterUpAdventures.totalRubins.ToString(), new Vector2(249 + xOffset, 614), Color.Black);
             currentManager.getSpriteBatch().DrawString(MonsterUpAdventures.spriteFont, MonsterUpAdventures.totalDiamonds.ToString(), new Vector2(250 + xOffset, 565), Color.White);
