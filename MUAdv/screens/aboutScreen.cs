@@ -164,7 +164,7 @@ namespace MUAdv.screens
                 // Assembly FullName has the form "Name, Version=a.b.c.d, Culture=...". Splitting
                 // on '=' and taking [1] gives "a.b.c.d, Culture", and splitting that on ',' and
                 // taking [0] leaves "a.b.c.d".
-                General.drawStringCentered("v." + System.Reflection.Assembly.GetExecutingAssembly().FullName.Split('=')[1].Split(',')[0], 3f, 790, Color.White, MonsterUpAdventures.spriteFont, ref MonsterUpAdventures.spriteBatch, 480, true);
+                General.drawStringCentered("v." + System.Reflection.Assembly.GetExecutingAssembly().FullName.Split('=')[1].Split(',')[0], 3f, 790, Color.White, MonsterUpAdventures.spriteFont, ref MonsterUpAdventures.spriteBatch, MonsterUpAdventures.screenSizeX, true);
                 currentManager.getSpriteBatch().End();
             }
             aboutUI.draw(currentManager.getSpriteBatch(), MonsterUpAdventures.globalTransformation);

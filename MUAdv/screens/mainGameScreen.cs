@@ -368,15 +368,15 @@ internal class mainGameScreen : screen
         // at different rates.
         Texture2D clouds1Tex = content.Load<Texture2D>("clouds/level" + level + "cloud1");
         for (int i = 0; i < 5; i++)
-            clouds1.Add(new Sprite(clouds1Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * 800), 1, 0.4f));
+            clouds1.Add(new Sprite(clouds1Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * MonsterUpAdventures.screenSizeY), 1, 0.4f));
 
         Texture2D clouds2Tex = content.Load<Texture2D>("clouds/level" + level + "cloud2");
         for (int i = 0; i < 5; i++)
-            clouds2.Add(new Sprite(clouds2Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * 800), 1, 0.4f));
+            clouds2.Add(new Sprite(clouds2Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * MonsterUpAdventures.screenSizeY), 1, 0.4f));
 
         Texture2D clouds3Tex = content.Load<Texture2D>("clouds/level" + level + "cloud3");
         for (int i = 0; i < 5; i++)
-            clouds3.Add(new Sprite(clouds3Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * 800), 1, 0.4f));
+            clouds3.Add(new Sprite(clouds3Tex, new Vector2((float)rnd.NextDouble() * 400 + 50, (float)rnd.NextDouble() * MonsterUpAdventures.screenSizeY), 1, 0.4f));
 
         initLevel(level);
     }
@@ -847,7 +847,7 @@ internal class mainGameScreen : screen
             for (int i = 0; i < totalDiamonds; i++)
                 jewels.Add(new jewel(jewelType.diamond, new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -i * 735 - 50 - (float)rnd.NextDouble() * 500), ref diamond));
             // 6 rubins about 14,250 px apart, the first at least 10,000 px up.
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < totalRubins; i++)
                 jewels.Add(new jewel(jewelType.rubin, new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -i * 14250 - 10000 - (float)rnd.NextDouble() * 3000), ref rubin));
             for (int i = 0; i < totalNormalPlatforms; i++)
             {
@@ -1312,7 +1312,7 @@ internal class mainGameScreen : screen
         // Alpha runs 1→0 over the 50 death frames. Bloom rises as it fades, and the rays fade out
         // in the last 20 frames.
         if (finalOutcome != gameOutcome.none && minionDeathTimer > 0) {
-            float newAlpha = minionDeathTimer / 50f;
+            float newAlpha = minionDeathTimer / minionDeathTimerMax;
             minionSprite.setAlpha(newAlpha);
             minionSprite.draw(ref MonsterUpAdventures.spriteBatch);
             minionDeathTimer--;
@@ -1660,7 +1660,7 @@ internal class mainGameScreen : screen
 
     private void updateRain() {
         if (rnd.NextDouble() > 0.4)
-            rainParticleSystem.AddParticles(new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -(float)rnd.NextDouble() * 800), new Vector2(0, slingShotTimerMax), 0f);
+            rainParticleSystem.AddParticles(new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, -(float)rnd.NextDouble() * MonsterUpAdventures.screenSizeY), new Vector2(0, slingShotTimerMax), 0f);
     }
 
     private void updateClouds(Vector2 scrollV) {
@@ -1736,7 +1736,7 @@ internal class mainGameScreen : screen
                 if (minionSprite.getPosition() == minionTarget)
                 {
                     if (rnd.NextDouble() < 0.8)
-                        minionTarget = rnd.NextDouble() < 0.5 ? new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, minionTarget.Y) : new Vector2(minionTarget.X, (float)rnd.NextDouble() * 800);
+                        minionTarget = rnd.NextDouble() < 0.5 ? new Vector2((float)rnd.NextDouble() * MonsterUpAdventures.screenSizeX, minionTarget.Y) : new Vector2(minionTarget.X, (float)rnd.NextDouble() * MonsterUpAdventures.screenSizeY);
                     else
                         minionTarget = rnd.NextDouble() < 0.5 ? new Vector2(50, 750) : new Vector2(430, 750);
                 }

@@ -89,7 +89,7 @@ namespace MUAdv.screens {
         /// </summary>
         void init() {
             renderedMap?.Dispose();
-            renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 480, 800);
+            renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, MonsterUpAdventures.screenSizeX, MonsterUpAdventures.screenSizeY);
         }
 
         public override void load() {
@@ -549,7 +549,7 @@ namespace MUAdv.screens {
             
             // An edge arrow shows when the hero is scrolled off screen. The flipped arrow points
             // left.
-            if(heroMap.getPosition().X>480){
+            if(heroMap.getPosition().X>MonsterUpAdventures.screenSizeX){
                 this.currentManager.getSpriteBatch().Draw(arrowIcon, new Vector2(370, heroMapPosition.Y-arrowIcon.Height/3f), Color.White * 0.9f);
             } else if (heroMap.getPosition().X < 0){
                 this.currentManager.getSpriteBatch().Draw(arrowIcon,new Vector2(10,  heroMapPosition.Y-arrowIcon.Height/3f), null, Color.White * 0.9f,0,Vector2.Zero, 1, SpriteEffects.FlipHorizontally, 1);

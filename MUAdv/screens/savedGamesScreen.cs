@@ -79,7 +79,7 @@ namespace MUAdv.screens
             // A 480x800 target matches the 8x10 grid of 60x80 tiles cut from it during loading.
             this.renderedMap?.Dispose();
             this.renderedMapPieces.ForEach(piece => piece.Dispose());
-            this.renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, 480, 800);
+            this.renderedMap = new RenderTarget2D(MonsterUpAdventures.graphics.GraphicsDevice, MonsterUpAdventures.screenSizeX, MonsterUpAdventures.screenSizeY);
             this.renderedMapPieces = new List<RenderTarget2D>();
         }
 
@@ -235,13 +235,13 @@ namespace MUAdv.screens
 
                         (this.chooseGameUI.getControl("selectGame") as UICarousel).getSelectedCard().setTexture(this.newGameCard);
 
-                        AlertCenter.Default.PostMessage("Saved Games", "Game deleted!", 2130837509, null);
+                        AlertCenter.Default.PostMessage("Saved Games", "Game deleted!", Resource.Drawable.iconsmall, null);
 
                         gameSettings.saveSettings();
                     }
                     else
                     {
-                        AlertCenter.Default.PostMessage("Saved Games", "No game save to delete!", 2130837507, null);
+                        AlertCenter.Default.PostMessage("Saved Games", "No game save to delete!", Resource.Drawable.icon, null);
                     }
 
                     // Refreshes the panel and delete button after the change.
