@@ -227,7 +227,7 @@ public class G
     // Where a player taps a stage's icon on the map.
     internal static Vector2 Icon(mapScreen map, int stage) => On(() => ((List<levelIcon>)F(map, "levels"))[stage].getPosition() + (Vector2)F(map, "mapScroll") + new Vector2(5, 5));
 
-    // The map's shop icon, then Shop (tapped low: see Jobs.J07), then the second monster of the shop's carousel.
+    // The map's shop icon, then Shop (tapped low: see the map test in Jobs), then the second monster of the shop's carousel.
     internal static screen Shop()
     {
         mapScreen map = Map();

@@ -1,4 +1,4 @@
-// One test per job of the project (PROJECT.md, "Jobs" 1-15), each as a player or the program reaches it.
+// One test per job of the program, each as a player or the program reaches it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +17,7 @@ using static G;
 public class Jobs
 {
     [Fact]
-    public void J01_start_runs_the_game_at_the_main_menu_with_its_music()
+    public void Start_runs_the_game_at_the_main_menu_with_its_music()
     {
         Assert.Equal("mainMenu", startScreen);
         Assert.True(startMusic);
@@ -27,7 +27,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J02_main_menu_opens_saved_games_settings_about_and_back_leaves()
+    public void Main_menu_opens_saved_games_settings_about_and_back_leaves()
     {
         Menu();
         foreach (var (button, name) in new[] { ("play", "savedGames"), ("settings", "settings"), ("about", "about") })
@@ -47,7 +47,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J03_settings_switches_and_volume_are_applied_saved_and_in_force()
+    public void Settings_switches_and_volume_are_applied_saved_and_in_force()
     {
         Menu();
         Tap("menuUI", "settings");
@@ -70,7 +70,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J04_about_opens_addresses_and_mails_and_its_carousel_chooses_the_info_page()
+    public void About_opens_addresses_and_mails_and_its_carousel_chooses_the_info_page()
     {
         Menu();
         Tap("menuUI", "about");
@@ -90,7 +90,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J05_how_to_play_is_reached_from_about_and_back_returns_there()
+    public void How_to_play_is_reached_from_about_and_back_returns_there()
     {
         Menu();
         Tap("menuUI", "about");
@@ -101,7 +101,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J06_saved_games_create_a_slot_show_it_and_delete_it_after_asking()
+    public void Saved_games_create_a_slot_show_it_and_delete_it_after_asking()
     {
         Map();
         Assert.Equal(1, Int("game1LevelsUnlocked"));
@@ -123,7 +123,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J07_map_caps_trial_selects_walks_scrolls_and_starts_levels_and_the_shop()
+    public void Map_caps_trial_selects_walks_scrolls_and_starts_levels_and_the_shop()
     {
         Menu(("game1LevelsUnlocked", 5), ("game1monster", 1));
         Tap("menuUI", "play");
@@ -154,7 +154,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J08_a_level_counts_down_bounces_steers_pauses_and_quits_to_the_map()
+    public void A_level_counts_down_bounces_steers_pauses_and_quits_to_the_map()
     {
         mapScreen map = Map();
         Tap(Icon(map, 1));
@@ -181,7 +181,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J09_the_wheel_spins_for_each_token_and_pays_its_prize()
+    public void The_wheel_spins_for_each_token_and_pays_its_prize()
     {
         mainGameScreen level = Level(1);
         On(() =>
@@ -214,7 +214,7 @@ public class Jobs
         gameSettings.GetValueOrDefault<int>("game1Level1BonusDiamonds", 0, Game.Activity), (int)F(level, "tokensCollected") });
 
     [Fact]
-    public void J10_boss_levels_have_four_kinds_and_are_won_by_landing_on_the_boss()
+    public void Boss_levels_have_four_kinds_and_are_won_by_landing_on_the_boss()
     {
         foreach (var (stage, kind) in new[] { (10, "mirage"), (15, "bomber"), (20, "target"), (5, "simple") })
         {
@@ -242,7 +242,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J11_restart_runs_the_same_level_and_hero_afresh_each_time()
+    public void Restart_runs_the_same_level_and_hero_afresh_each_time()
     {
         screen level = Level(3, 2);
         for (int i = 0; i < 2; i++)
@@ -259,7 +259,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J12_shop_refuses_unlocks_in_trial_unlocks_and_selects_with_gems_and_the_store_stays_unpaid()
+    public void Shop_refuses_unlocks_in_trial_unlocks_and_selects_with_gems_and_the_store_stays_unpaid()
     {
         screen shop = Shop();
         Assert.Equal(1, On(() => ((UI.UICarousel)((UI)F(shop, "shopUI")).getControl("selectMonster")).getSelectedCardIndex()));
@@ -284,7 +284,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J13_passing_level_20_shows_the_ending_then_the_main_menu()
+    public void Passing_level_20_shows_the_ending_then_the_main_menu()
     {
         mainGameScreen level = Level(20);
         On(() => S(level, "minionIsAlive", false));
@@ -294,7 +294,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J14_alert_center_shows_banners_one_after_another_and_a_tap_runs_the_action()
+    public void Alert_center_shows_banners_one_after_another_and_a_tap_runs_the_action()
     {
         Menu();
         AlertCenter center = AlertCenter.Default;
@@ -317,7 +317,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J15_keyboard_camera_bounding_box_and_geometry_work_when_called()
+    public void Keyboard_camera_bounding_box_and_geometry_work_when_called()
     {
         Assert.Equal("hi", On(() =>
         {
